@@ -1,0 +1,7 @@
+public interface IStateMachineControllableBase
+{
+    /// <summary>
+    /// Returns the current state as text for display.
+    /// </summary>
+    string GetCurrentStateDisplay();
+}

@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Welveren.MeshDemolisher
+{
+    /*
+     * This program is used for testing Delaunay Tetrahedralization.
+     * Should not appear in the final build.
+     */
+    public class TextToMesh : MonoBehaviour
+    {
+        [Header("This script creates a mesh from a text file.\n" +
+                "To create the mesh, right click on the script and click To Mesh.\n\n" +
+                "Should only be used for testing the Delaunay Tetrahedralization Class.")]
+        [SerializeField]
+        private TextAsset inputMeshFile;
+        // mesh file text format
+        // number of input Vector3
+        // number of tetra
+        // Vector3 Vector3 Vector3 Vector3 ...
+        // tetra tetra tetra tetra ...
+        [SerializeField]
+        private MeshFilter outputMeshFilter;
+
+        /*
+         * Creates a mesh based on the data text.
+         */
+        [ContextMenu("To Mesh")]
+        public void ToMesh()
+        {
+            // Tokens are split on single spaces and newlines, so order is the two counts, then
+            // vertex floats, then tetra indices.
+            char[] deli = { ' ', '\n' };
+            var strs = inputMeshFile.text.Split(deli);
+            int numVector3 = int.Parse(strs[0]);
+            int numTetra = int.Parse(strs[1]);
+
+            // Index 2 is the first token after the two counts.
+            int index = 2;
+            List<Vector3> vectors = new List<Vector3>(numVector3);
+            for (int i = 0; i < numVector3; ++i)
+            {
+                vectors.Add(new Vector3(float.Parse(strs[index]), float.Parse(strs[index + 1]), float.Parse(strs[index + 2])));
+                index += 3;
+            }
+            // Each tetra record spans four tokens: the first is skipped and the next three become
+            // one triangle.
+            List<int> tris = new List<int>();
+            for (int i = 0; i < numTetra; ++i)
+            {
+                tris.Add(int.Parse(strs[index + 1]));
+                tris.Add(int.Parse(strs[index + 2]));
+                tris.Add(int.Parse(strs[index + 3]));
+                index += 4;
+            }
+
+            var mesh = new Mesh();
+            mesh.vertices = vectors.ToArray();
+            mesh.triangles = tris.ToArray();
+            outputMeshFilter.mesh = mesh;
+        }
+    }
+}
