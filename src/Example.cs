@@ -14,7 +14,7 @@ public class Example : MonoBehaviour
         // The result arrives through the callback, not as a return value.
         DialogWindow.ShowDialog("This is Example 1", res =>
         {
-            if (res == DialogResult.OK)
+            if (res == DialogResult.Ok)
                 Text.text = "User has pressed OK";
             else
                 Text.text = "User has cancelled window";

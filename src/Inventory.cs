@@ -19,7 +19,7 @@ public class Inventory : MonoBehaviour, CommonAbstractions.IStateChangeHandler<U
 
     public void HandleStateChange(StateMachine<UIMode, UIModeTrigger>.Transition transition)
     {
-        if (transition.Destination == UIMode.InventorySelect)
+        if (transition.Destination == UIMode.Inventory)
         {
             // Empty slots are recounted whenever the selection screen opens.
             RecalculateEmptySlot();

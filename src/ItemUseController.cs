@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using EnemyScripts.Visionary.Stun;
 using GameManagement.Destroyable;
-using UI_Scripts.InventoryControl.Slots.ActivableSlots;
 using UnityEngine;
 using UnityEngine.InputSystem;
 

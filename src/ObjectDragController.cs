@@ -1,3 +1,4 @@
+using UI_Scripts.InventoryControl;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -60,7 +61,7 @@ public class ObjectDragController : MonoBehaviour
         var obj = pickupRadius.GetCurrentInteractableInViewOrNull();
         var info = obj?.GetComponent<InteractableComponent>();
         // Only draggable interactables in view can be picked up; null or other types are ignored.
-        if (info?.type != InteractableComponent.Type.Draggable)
+        if (info?.type != InteractableType.Draggable)
         {
             return;
         }

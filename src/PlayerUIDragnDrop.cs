@@ -108,7 +108,7 @@ public class PlayerUIDragnDrop : MonoBehaviour, IPointerDownHandler, IDragHandle
                 // stay set until FinishDragging inside it.
                 DialogWindow.ShowDialog(WillBeThrownText + draggingItem.pickupInfo.PickupName, (res) =>
                 {
-                    if (res == DialogResult.OK)
+                    if (res == DialogResult.Ok)
                     {
                         inventory.ThrowObject(draggingItem, initialDraggingSlot);
                     }
@@ -128,7 +128,7 @@ public class PlayerUIDragnDrop : MonoBehaviour, IPointerDownHandler, IDragHandle
             {
                 DialogWindow.ShowDialog(GetCombineTextDialog(pressedSlot), (res) =>
                 {
-                    if (res == DialogResult.OK)
+                    if (res == DialogResult.Ok)
                     {
                         inventory.CombineItems(draggingItem, pressedSlot);
                         FinishDragging(pressedSlot, null);

@@ -1,5 +1,5 @@
 using System;
-using AiSoundDetect.AIHearing;
+using static AiSoundDetect.AIHearing;
 using CommonAbstractions;
 using UnityEngine;
 
