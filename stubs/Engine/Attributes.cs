@@ -5,7 +5,7 @@ using System;
 namespace UnityEngine
 {
     /// <summary>Serializes a non-public field.</summary>
-    [AttributeUsage(AttributeTargets.Field)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class SerializeField : Attribute
     {
     }
@@ -111,7 +111,7 @@ namespace UnityEngine
     }
 
     /// <summary>Hides a field in the inspector.</summary>
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, Inherited = true, AllowMultiple = false)]
     public sealed class HideInInspector : Attribute
     {
     }

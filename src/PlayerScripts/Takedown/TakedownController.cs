@@ -1,6 +1,7 @@
 using System.Collections;
 using EnemyScripts.Visionary;
 using EnemyScripts.Visionary.Actions;
+using EnemyScripts.Visionary.Actions.Contexts;
 using EnemyScripts.Visionary.Stun;
 using PlayerScripts;
 using UnityEngine;

@@ -26,7 +26,7 @@ namespace PlayerScripts.Takedown
             direction.y = 0;
             playerTransform.rotation = Quaternion.LookRotation(direction);
 
-            modeManager.EnterMode(playerTransform, playerTransform, isCharacterAfterBody: false);
+            modeManager.EnterMode(playerTransform, playerTransform, applyOffset: false);
             var model = modeManager.InstantiatedCharacterModel;
 
             model.transform.rotation = Quaternion.LookRotation(direction);
