@@ -31,6 +31,32 @@ namespace Host
         }
     }
 
+    /// <summary>Makes the assets.</summary>
+    public static class Make
+    {
+        /// <summary>A PickupInfo asset: name, type, icon and the hand pose.</summary>
+        public static PickupInfo PickupInfo(string name, PickupType type, ScriptableObjects.Effects.EffectScriptableObject effect = null, CassetteInfo cassette = null)
+        {
+            var info = ScriptableObject.CreateInstance<PickupInfo>();
+            info.name = name;
+            info.PickupName = name;
+            info.PickupType = type;
+            info.PickupIconInInventory = Art.Sprite(name + "Icon");
+            info.localPosition = new Vector3(0.3f, -0.3f, 0.6f);
+            info.localRotation = Quaternion.identity;
+            info.localScale = new Vector3(0.2f, 0.2f, 0.2f);
+            if (effect != null)
+            {
+                Level.Set(info, "effectToApply", effect);
+            }
+            if (cassette != null)
+            {
+                Level.Set(info, "cassetteInfo", cassette);
+            }
+            return info;
+        }
+    }
+
     /// <summary>Blank placeholder art.</summary>
     public static class Art
     {

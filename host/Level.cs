@@ -199,6 +199,27 @@ namespace Host
 
         // ------------------------------------------------------------ building helpers
 
+        /// <summary>
+        /// An item lying in the world: a small cube with its Outline, collider, Rigidbody and
+        /// PickupComponent holding the asset.
+        /// </summary>
+        public static PickupComponent Pickup(string name, PickupInfo info, Vector3 position, Transform parent = null)
+        {
+            var go = Box(name, position, new Vector3(0.3f, 0.3f, 0.3f), parent);
+            go.AddComponent<Outline>();
+            go.AddComponent<Rigidbody>();
+            var pickup = go.AddComponent<PickupComponent>();
+            pickup.pickupInfo = info;
+            return pickup;
+        }
+
+        /// <summary>Marks the object as a prefab asset: it gets no messages and only its copies live.</summary>
+        public static T Prefab<T>(T root) where T : Component
+        {
+            Engine.MarkPrefab(root.gameObject);
+            return root;
+        }
+
         /// <summary>An empty object under the parent at the local position.</summary>
         public static GameObject Child(string name, Transform parent, Vector3 localPosition)
         {
