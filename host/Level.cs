@@ -59,9 +59,9 @@ namespace Host
         {
             Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(60f, 1f, 60f));
             UnityEngine.AI.NavMesh.AddWalkableArea(new Bounds(new Vector3(0f, -0.5f, 0f), new Vector3(60f, 1f, 60f)), "Humanoid");
-            // A ceiling 1.6 above the floor: a crouched player (1.1) fits under it, a standing one
-            // (2.0) does not.
-            Box("LowCeiling", LowCeilingSpot + new Vector3(0f, 1.6f + 0.25f, 0f), new Vector3(2f, 0.5f, 2f));
+            // A ceiling 1.4 above the floor: a crouched player (1.1) fits under it, a standing one
+            // (2.0) does not, and the stand-up check (up to 1.55) meets it.
+            Box("LowCeiling", LowCeilingSpot + new Vector3(0f, 1.4f + 0.25f, 0f), new Vector3(2f, 0.5f, 2f));
         }
 
         private static void BuildPlayer()
