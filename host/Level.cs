@@ -44,6 +44,8 @@ namespace Host
             BuildRat();
             BuildCover();
             BuildFlashlight();
+            // Last: the unified prompts (Level.TvAndLocker.cs) read parts that other builders add.
+            WirePrompts();
         }
 
         // Each part of the level is built in its own file.
@@ -54,11 +56,15 @@ namespace Host
         static partial void BuildRat();
         static partial void BuildCover();
         static partial void BuildFlashlight();
+        static partial void WirePrompts();
 
         private static void BuildWorld()
         {
             Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(60f, 1f, 60f));
-            UnityEngine.AI.NavMesh.AddWalkableArea(new Bounds(new Vector3(0f, -0.5f, 0f), new Vector3(60f, 1f, 60f)), "Humanoid");
+            // The floor is walkable except its corner beyond x -9, z -9, where the rat's own bounded
+            // area lies (Level.Rat.cs): all of z -9..30, and x -9..30 of z -30..-9.
+            UnityEngine.AI.NavMesh.AddWalkableArea(new Bounds(new Vector3(0f, -0.5f, 10.5f), new Vector3(60f, 1f, 39f)), "Humanoid");
+            UnityEngine.AI.NavMesh.AddWalkableArea(new Bounds(new Vector3(10.5f, -0.5f, -19.5f), new Vector3(39f, 1f, 21f)), "Humanoid");
             // A ceiling 1.4 above the floor: a crouched player (1.1) fits under it, a standing one
             // (2.0) does not, and the stand-up check (up to 1.55) meets it.
             Box("LowCeiling", LowCeilingSpot + new Vector3(0f, 1.4f + 0.25f, 0f), new Vector3(2f, 0.5f, 2f));
@@ -81,6 +87,13 @@ namespace Host
             s.PlayerController = player.AddComponent<PlayerController>();
             s.PlayerController.footstepSound = Assets.Footstep;
             Set(s.PlayerController, "audioSourceExtended", audio);
+            // The creature's catch and the screamer (its canvas is made with the UI).
+            s.Screamer = player.AddComponent<ScreamerController>();
+            Set(s.Screamer, "scaryImage", Assets.ScreamerSprite);
+            Set(s.Screamer, "scarySound", Assets.ScreamerClip);
+            Set(s.Screamer, "audioSourceExtended", audio);
+            s.FoundByEnemy = player.AddComponent<FoundByEnemyController>();
+            Set(s.FoundByEnemy, "screamerController", s.Screamer);
 
             // Head and camera: the head moves with the crouch, the camera tilts.
             var cameraGroup = Child("CameraGroup", player.transform, new Vector3(0f, 0.706f, 0f));
@@ -195,6 +208,10 @@ namespace Host
             s.DragController.onIsAttachedChanged.AddPersistentListener(s.Prompts, nameof(PlayerUIInteractableObjects.OnIsAttachedChanged));
             s.DragController.onCanBePlacedChanged.AddPersistentListener(s.Prompts, nameof(PlayerUIInteractableObjects.OnCanBePlacedChanged));
             s.UIInventory.OnStateChanged.AddPersistentListener(s.Checker, nameof(SphereColliderChecker.HandleStateChange));
+
+            // The screamer's canvas, last so that it draws over the rest.
+            s.ScreamerCanvas = Child("ScreamerCanvas", player.transform, Vector3.zero).AddComponent<Canvas>();
+            Set(s.Screamer, "screamerCanvas", s.ScreamerCanvas);
         }
 
         // ------------------------------------------------------------ building helpers

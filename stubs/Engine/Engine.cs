@@ -155,6 +155,9 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- components and messages
 
+        /// <summary>The types being added on each object, so that requirements in a cycle add each type once.</summary>
+        private static readonly HashSet<(GameObject, Type)> addingComponents = new HashSet<(GameObject, Type)>();
+
         internal static Component AddComponent(GameObject go, Type type)
         {
             if (type.GetCustomAttributes(typeof(DisallowMultipleComponent), true).Length > 0 && go.GetComponent(type) != null)
@@ -162,18 +165,28 @@ namespace UnityEngine
                 Debug.LogWarning($"Can't add {type.Name} to {go.name}: it allows only one");
                 return null;
             }
-            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+            addingComponents.Add((go, type));
+            try
             {
-                foreach (var required in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 {
-                    if (required == null) continue;
-                    if (required == typeof(RectTransform) || required == typeof(Transform))
+                    foreach (var required in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     {
-                        if (required == typeof(RectTransform)) SwapToRectTransform(go);
-                        continue;
+                        if (required == null) continue;
+                        if (required == typeof(RectTransform) || required == typeof(Transform))
+                        {
+                            if (required == typeof(RectTransform)) SwapToRectTransform(go);
+                            continue;
+                        }
+                        // A type already being added further out (a cycle of requirements) is left to that call.
+                        if (addingComponents.Any(a => ReferenceEquals(a.Item1, go) && required.IsAssignableFrom(a.Item2))) continue;
+                        if (go.GetComponent(required) == null) AddComponent(go, required);
                     }
-                    if (go.GetComponent(required) == null) AddComponent(go, required);
                 }
+            }
+            finally
+            {
+                addingComponents.Remove((go, type));
             }
             if (type == typeof(RectTransform))
             {
