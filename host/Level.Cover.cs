@@ -3,6 +3,7 @@ using PlayerScripts.Cover;
 using PlayerScripts.MainCharacterPrefab;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.Rendering.Universal;
 
 namespace Host
 {
@@ -19,8 +20,10 @@ namespace Host
         /// <summary>The wall's south face, toward the area.</summary>
         public const float CoverWallFaceZ = -4.5f;
 
-        /// <summary>The gap between the wall's pieces, along x.</summary>
+        /// <summary>Where the gap between the wall's pieces begins along x: the first piece's east end.</summary>
         public const float CoverGapWest = 7.5f;
+
+        /// <summary>Where the gap ends along x: the second piece's west end.</summary>
         public const float CoverGapEast = 9f;
 
         static partial void BuildCover()
@@ -85,6 +88,34 @@ namespace Host
             s.CoverLightController.thirdPersonCameraController = s.CameraRig;
             Set(s.CoverLightController, "takedownController", s.Takedown);
             Set(s.Takedown, "TakedownAnimatorController", Assets.TakedownAnimatorController);
+
+            BuildTakedownParts();
+        }
+
+        /// <summary>
+        /// The creature's parts that only a takedown names, which it strips with the rest: the
+        /// on-screen pointer, the heard-sound voice, and the render pipeline's data on its light.
+        /// </summary>
+        private static void BuildTakedownParts()
+        {
+            var creature = Current.Creature;
+            if (creature == null)
+            {
+                return;
+            }
+            if (creature.GetComponent<VisionaryOnScreenPointerController>() == null)
+            {
+                creature.AddComponent<VisionaryOnScreenPointerController>();
+            }
+            if (creature.GetComponent<VisionarySoundDetectedSoundController>() == null)
+            {
+                creature.AddComponent<VisionarySoundDetectedSoundController>();
+            }
+            var light = creature.GetComponentInChildren<Light>(true);
+            if (light != null && light.GetComponent<UniversalAdditionalLightData>() == null)
+            {
+                light.gameObject.AddComponent<UniversalAdditionalLightData>();
+            }
         }
 
         private static void WireModeManager(ThirdPersonModeManager manager, Transform cameraGroup)

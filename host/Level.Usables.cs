@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using GameManagement.Destroyable;
 using PlayerScripts.Effects;
 using PlayerScripts.Effects.UI;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -91,7 +89,7 @@ namespace Host
             s.Crosshair.stunText.gameObject.SetActive(false);
             s.Crosshair.itemUseController = s.ItemUse;
 
-            // The effect bars stack in the top left corner.
+            // The effect bars appear in the top left corner (the container lays out no rows here).
             var containerObject = Child("EffectUIContainer", canvasObject.transform, new Vector3(-800f, 480f, 0f));
             containerObject.AddComponent<RectTransform>().sizeDelta = new Vector2(200f, 0f);
             s.EffectBars = containerObject.AddComponent<EffectUIContainer>();
@@ -177,7 +175,6 @@ namespace Host
             Set(s.Tank, "splicePartsLifeTime", ChunksLifeTime);
             // Identity means "keep the tank's rotation", as the inspector's zero angles do.
             Set(s.Tank, "overrideRotation", Quaternion.identity);
-            Set(s.Tank, "alsoDisableThese", new List<Component>());
 
             // What lies inside: the valve, copied where the tank stood; it falls to the floor.
             Set(s.Tank, "objectInside", Assets.ValvePrefab.gameObject);

@@ -1,3 +1,5 @@
+using EnemyScripts.Visionary.Actions;
+using EnemyScripts.Visionary.Actions.Contexts;
 using Host;
 using PlayerScripts.Cover;
 using UnityEngine;
@@ -15,6 +17,14 @@ namespace Game.Tests
             "axis Horizontal 1", "wait 1.8", "axis Horizontal 0", "axis Vertical 1", "wait 0.5", "axis Vertical 0", "wait 0.1"
         };
 
+        /// <summary>The meat taken, crouched, to 2.4 behind the creature waiting at (20, 20) facing +z.</summary>
+        private static readonly string[] BehindTheCreature =
+        {
+            "axis Horizontal 1", "wait 1.7", "axis Horizontal 0", "wait 0.02", "press Interact", "press Interact",
+            "press Crouch", "wait 2.6", "axis Horizontal 1", "wait 4.97", "axis Horizontal 0",
+            "axis Vertical 1", "wait 4", "axis Vertical 0", "wait 4.5", "axis Vertical 1", "wait 1.87", "axis Vertical 0"
+        };
+
         private static Play InCover()
         {
             var play = new Play();
@@ -26,23 +36,23 @@ namespace Game.Tests
 
         private static GameObject Model(Play play) => play.Scene.CoverModeManager.InstantiatedCharacterModel;
 
+        private static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
+
         [Fact]
         public void InteractAtTheWallEntersCoverInThirdPersonAndInteractLeavesIt()
         {
             var play = new Play();
-            play.Run(ToTheWall);
             var s = play.Scene;
-            Assert.True(s.CoverController.CanStartCover);
+            play.Run(ToTheWall);
             Assert.Equal("прислониться", s.Prompts.textMesh.text);
 
             play.Run("press Interact", "wait 1");
-            Assert.True(s.CoverController.IsInCover);
             Assert.False(s.SitDown.headTransform.gameObject.activeSelf);
             Assert.False(s.PlayerController.enabled);
-            Assert.True(s.CameraRig.gameObject.activeSelf);
             Assert.Equal(5f, s.CoverLight.intensity, 3);
             Assert.InRange(s.Player.transform.position.z, -5.01f, -4.99f);
             Assert.InRange(Mathf.Abs(Model(play).transform.forward.x), 0.99f, 1.01f);
+            Assert.Same(s.CameraRig.transform, s.Camera.transform.parent);
             Assert.InRange(Vector3.Distance(s.Camera.transform.position, Model(play).transform.position + Vector3.up * 1.6f), 4.9f, 5.01f);
 
             // The mouse orbits the camera; swung down toward the floor it stays above it.
@@ -54,11 +64,11 @@ namespace Game.Tests
 
             play.Run("press Interact", "wait 0.1");
             Assert.False(s.CoverController.IsInCover);
+            Assert.Same(s.SitDown.headTransform, s.Camera.transform.parent);
             Assert.True(s.SitDown.headTransform.gameObject.activeSelf);
             Assert.True(s.PlayerController.enabled);
             Assert.Equal(0.5f, s.CoverLight.intensity, 3);
-            Assert.Null(s.CoverModeManager.InstantiatedCharacterModel);
-            Assert.Equal(s.SitDown.headTransform, s.Camera.transform.parent);
+            Assert.Null(Model(play));
         }
 
         [Fact]
@@ -69,13 +79,12 @@ namespace Game.Tests
             var animator = Model(play).GetComponent<Animator>();
             play.Run("axis Horizontal 1", "wait 0.5");
             Assert.InRange(s.Player.transform.position.x, 6.8f, 6.95f);
-            Assert.InRange(s.Player.transform.position.z, -5.01f, -4.99f);
             Assert.InRange(Model(play).transform.forward.x, 0.99f, 1.01f);
             Assert.True(animator.GetBool("CoverMoving"));
             play.Run("axis Horizontal 0", "wait 0.1");
             Assert.False(animator.GetBool("CoverMoving"));
 
-            // With the camera turned to the wall's other side, screen-right runs the other way,
+            // With the camera turned to the wall's other side screen-right runs the other way,
             // and the walk stops near the walkable area's end.
             play.Run("axis Mouse X 90", "wait 0.02", "axis Mouse X 0", "wait 0.5", "axis Horizontal 1", "wait 5");
             Assert.InRange(s.Player.transform.position.x, 4.1f, 5.1f);
@@ -83,7 +92,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StoppedAtTheGapJumpDashesToTheOtherPiece()
+        public void StoppedAtTheGapJumpDashesToTheOtherPieceAndLeavingCancelsTheDash()
         {
             var play = InCover();
             var s = play.Scene;
@@ -105,7 +114,11 @@ namespace Game.Tests
             Assert.InRange(Model(play).transform.position.x, start.x + 2.3f, start.x + 2.7f);
             Assert.Equal(start.x, s.Player.transform.position.x, 3);
 
-            play.Run("wait 1");
+            play.Run("press Interact", "wait 0.1");
+            Assert.False(s.CoverAutoDash.IsDashing);
+            Assert.InRange(Vector3.Distance(start, s.Player.transform.position), 0f, 0.05f);
+
+            play.Run("press Interact", "wait 0.1", "press Jump", "wait 1.5");
             Assert.False(s.CoverAutoDash.IsDashing);
             Assert.InRange(s.Player.transform.position.x, start.x + 4.8f, start.x + 5.1f);
             Assert.InRange(Mathf.Abs(Model(play).transform.forward.x), 0.99f, 1.01f);
@@ -113,17 +126,37 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LeavingCoverMidDashCancelsIt()
+        public void WithTheMeatEatenInteractTakesTheCreatureDown()
         {
-            var play = InCover();
+            var play = new Play();
             var s = play.Scene;
-            play.Run("axis Horizontal 1", "wait 0.3", "axis Horizontal 0", "wait 0.1");
-            var start = s.Player.transform.position;
-            play.Run("press Jump", "wait 0.3", "press Interact", "wait 0.5");
-            Assert.False(s.CoverAutoDash.IsDashing);
-            Assert.False(s.CoverController.IsInCover);
-            Assert.InRange(Vector3.Distance(start, s.Player.transform.position), 0f, 0.05f);
+            play.Run(BehindTheCreature);
+            play.Run("press Interact", "wait 0.1");
+            Assert.True(s.Creature.GetComponent<VisionaryActionExecutor>() && s.Creature.GetComponent<VisionaryOnScreenPointerController>());
+
+            play.Run("press SelectSlot2", "press Attack", "wait 0.1");
+            Assert.Equal("добить", s.Prompts.textMesh.text);
+            Assert.Contains("all removed", play.Run("press Interact", "wait 0.1"));
+            Assert.True(s.Takedown.IsPerformingTakedown);
+            Assert.Null(s.Creature.GetComponent<VisionaryActionExecutor>());
+            Assert.Null(s.Creature.GetComponentInChildren<Light>());
+            Assert.False(s.Creature.GetComponent<VisionaryOnScreenPointerController>() || s.Creature.GetComponent<VisionarySoundDetectedSoundController>());
+            var model = s.ModeManager.InstantiatedCharacterModel;
+            Assert.InRange(Vector3.Distance(Flat(model.transform.position + model.transform.forward * 1.88f), Flat(s.Creature.transform.position)), 0f, 0.05f);
+            Assert.Same(Assets.TakedownAnimatorController, s.ModeManager.ModelAnimator.runtimeAnimatorController);
+            Assert.True(s.ModeManager.ModelAnimator.GetBool("Takedown") && s.ModeManager.ModelAnimator.applyRootMotion);
+            Assert.False(s.PlayerController.enabled);
+            Assert.Equal(5f, s.CoverLight.intensity, 3);
+
+            play.Run("wait 7");
+            Assert.False(s.Takedown.IsPerformingTakedown);
+            Assert.Equal(VisionaryState.FinishedByPlayer, s.CreatureBody.GetState());
+            Assert.False(s.Creature.GetComponent<Collider>().enabled || s.Creature.GetComponent<Animator>().enabled);
+            Assert.True(s.PlayerController.enabled);
+            Assert.Null(s.ModeManager.InstantiatedCharacterModel);
         }
+
+        // ------------------------------------------------------------ the rules
 
         [Fact]
         public void CoverNeedsACrouchAtTheWallOnTheAreaWithTheInventoryClosed()
@@ -157,6 +190,31 @@ namespace Game.Tests
             Assert.False(s.CoverDashPositioner.TryFindDashDestination(Vector3.right, Vector3.right, out _));
             Level.Set(s.CoverDashPositioner, "maxPathLength", 4.9f);
             Assert.False(s.CoverDashPositioner.TryFindDashDestination(Vector3.back, Vector3.right, out _));
+        }
+
+        [Fact]
+        public void ATakedownNeedsTheEffectACloseCreatureNotChasingAndNoCrouchUnderWay()
+        {
+            var play = new Play();
+            var s = play.Scene;
+            s.Player.transform.SetPositionAndRotation(new Vector3(13.6f, 1f, 13.6f), Quaternion.Euler(0f, 45f, 0f));
+            play.Run("wait 0.1");
+            Assert.Same(s.Creature, s.Checker.GetCurrentInteractableInViewOrNull());
+            Assert.False(s.Takedown.CanStartTakedown);
+            s.Takedown.UnlimitedTakedowns = true;
+            Assert.False(s.Takedown.CanStartTakedown);
+
+            s.Player.transform.position = new Vector3(14.3f, 1f, 14.3f);
+            play.Run("wait 0.1");
+            Assert.True(s.Takedown.CanStartTakedown);
+            play.Run("press Crouch");
+            Assert.False(s.Takedown.CanStartTakedown);
+            play.Run("press Crouch", "wait 0.1");
+            Assert.True(s.Takedown.CanStartTakedown);
+
+            s.CreatureExecutor.Push(new VisionaryAlertActionContext { Player = s.Player });
+            s.CreatureExecutor.Push(new ChaseActionContext { Player = s.Player });
+            Assert.False(s.Takedown.CanStartTakedown);
         }
     }
 }

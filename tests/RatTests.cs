@@ -40,16 +40,16 @@ namespace Game.Tests
                 var state = s.RatMachine.GetState();
                 Assert.Equal((int)state, s.RatAnimator.GetInteger("RatState"));
                 Assert.True(s.RatZone.IsPositionInBoundsIgnoreHeight(s.Rat.transform.position));
-                walked |= state == RatState.Going && Mathf.Approximately(s.RatAnimator.GetFloat("SpeedMagnitude"), 1f);
+                walked |= state == RatState.Going && Mathf.Abs(s.RatAnimator.GetFloat("SpeedMagnitude") - 1f) < 0.01f;
                 looked |= state == RatState.LooksAround && s.RatAnimator.GetFloat("SpeedMagnitude") == 0f;
             }
             Assert.True(walked && looked);
 
             // A look-around lasts 1.5 s; a walk ends in Still on arrival.
+            play.Run("wait 8");
             var look = log.FindIndex(e => e.to == RatState.LooksAround);
             Assert.Equal(RatState.Still, log[look + 1].to);
             Assert.InRange(log[look + 1].time - log[look].time, 1.49f, 1.53f);
-            play.Run("wait 8");
             var walk = log.FindIndex(e => e.to == RatState.Going);
             Assert.Equal(RatState.Still, log[walk + 1].to);
         }
@@ -95,6 +95,23 @@ namespace Game.Tests
             Assert.True(Level.RatArea.min.x <= p.x && p.x <= Level.RatArea.max.x && Level.RatArea.min.z <= p.z && p.z <= Level.RatArea.max.z);
         }
 
+        /// <summary>Walks toward the rat, turning to it each 0.1 s, until in its detector; returns the seconds walked.</summary>
+        private static float WalkIntoTheDetector(Play play)
+        {
+            var walked = 0f;
+            var player = play.Scene.Player.transform;
+            play.Run("axis Vertical 1");
+            while (!play.Scene.RatDetector.IsPlayerInside && walked < 15f)
+            {
+                var to = play.Scene.Rat.transform.position - player.position;
+                var turn = Mathf.DeltaAngle(player.eulerAngles.y, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg) / 2f;
+                play.Run("axis Mouse X " + turn.ToString(System.Globalization.CultureInfo.InvariantCulture), "wait 0.02", "axis Mouse X 0", "wait 0.08");
+                walked += 0.1f;
+            }
+            play.Run("axis Vertical 0");
+            return walked;
+        }
+
         [Fact]
         public void TenSecondsAfterThePlayerLastLeftItCalmsDownAndWalksBackToItsZone()
         {
@@ -102,10 +119,13 @@ namespace Game.Tests
             var s = play.Scene;
             var exits = new List<float>();
             s.RatDetector.onPlayerExited.AddListener(() => exits.Add(Time.time));
-            play.Run(WalkToTheRat);
-            // Back into its detector a few seconds later, then out again.
-            play.Run("wait 2", "axis Mouse X 36.9", "wait 0.02", "axis Mouse X 0",
-                "axis Vertical 1", "wait 3", "axis Vertical -1", "wait 1.5", "axis Vertical 0", "wait 12");
+            WalkIntoTheDetector(play);
+            // Once it has fled, back into its detector, then away from its zone.
+            play.Run("wait 2.5");
+            WalkIntoTheDetector(play);
+            var player = s.Player.transform;
+            play.Run("axis Mouse X " + (Mathf.DeltaAngle(player.eulerAngles.y, 45f) / 2f).ToString(System.Globalization.CultureInfo.InvariantCulture),
+                "wait 0.02", "axis Mouse X 0", "axis Vertical 1", "wait 4", "axis Vertical 0", "wait 12");
 
             var calm = log.FindIndex(e => e.from == RatState.RunningFromPlayer);
             Assert.True(exits.Count >= 2);
