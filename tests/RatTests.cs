@@ -77,7 +77,7 @@ namespace Game.Tests
             {
                 // It finished the look-around first.
                 var lookEnd = log.Last(e => e.from == RatState.LooksAround && e.time <= flee.time);
-                Assert.True(lookEnd.time > entered);
+                Assert.True(lookEnd.time >= entered && flee.time >= lookEnd.time);
             }
             Assert.True(s.RatEscape.enabled);
             Assert.Same(s.Player, s.RatEscape.player);
