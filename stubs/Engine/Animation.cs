@@ -35,9 +35,6 @@ namespace UnityEngine
         [SerializeField]
         private bool rootMotion;
 
-        [SerializeField]
-        private float animatorSpeed = 1f;
-
         [NonSerialized]
         private Dictionary<string, object> parameterValues = new Dictionary<string, object>();
 
@@ -56,13 +53,6 @@ namespace UnityEngine
         {
             get => rootMotion;
             set => rootMotion = value;
-        }
-
-        /// <summary>The playback speed.</summary>
-        public float speed
-        {
-            get => animatorSpeed;
-            set => animatorSpeed = value;
         }
 
         /// <summary>The id of a parameter or state name (CRC-32 of its UTF-8 bytes); the name is remembered.</summary>
@@ -89,29 +79,14 @@ namespace UnityEngine
         /// <summary>Sets a float parameter by id.</summary>
         public void SetFloat(int id, float value) => SetFloat(HashToName(id), value);
 
-        /// <summary>Sets a float parameter (damping ignored).</summary>
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
-
-        /// <summary>Sets a float parameter by id (damping ignored).</summary>
-        public void SetFloat(int id, float value, float dampTime, float deltaTime) => SetFloat(id, value);
-
         /// <summary>A float parameter, 0 if unset.</summary>
         public float GetFloat(string name) => parameterValues.TryGetValue(name, out var v) ? Convert.ToSingle(v) : 0f;
-
-        /// <summary>A float parameter by id.</summary>
-        public float GetFloat(int id) => GetFloat(HashToName(id));
 
         /// <summary>Sets an int parameter.</summary>
         public void SetInteger(string name, int value) => parameterValues[name] = value;
 
-        /// <summary>Sets an int parameter by id.</summary>
-        public void SetInteger(int id, int value) => SetInteger(HashToName(id), value);
-
         /// <summary>An int parameter, 0 if unset.</summary>
         public int GetInteger(string name) => parameterValues.TryGetValue(name, out var v) ? Convert.ToInt32(v) : 0;
-
-        /// <summary>An int parameter by id.</summary>
-        public int GetInteger(int id) => GetInteger(HashToName(id));
 
         /// <summary>Sets a bool parameter.</summary>
         public void SetBool(string name, bool value) => parameterValues[name] = value;
@@ -122,20 +97,8 @@ namespace UnityEngine
         /// <summary>A bool parameter (or trigger), false if unset.</summary>
         public bool GetBool(string name) => parameterValues.TryGetValue(name, out var v) && Convert.ToBoolean(v);
 
-        /// <summary>A bool parameter by id.</summary>
-        public bool GetBool(int id) => GetBool(HashToName(id));
-
         /// <summary>Sets a trigger; with no state machine to take it, it stays set until reset.</summary>
         public void SetTrigger(string name) => parameterValues[name] = true;
-
-        /// <summary>Sets a trigger by id.</summary>
-        public void SetTrigger(int id) => SetTrigger(HashToName(id));
-
-        /// <summary>Clears a trigger.</summary>
-        public void ResetTrigger(string name) => parameterValues[name] = false;
-
-        /// <summary>Clears a trigger by id.</summary>
-        public void ResetTrigger(int id) => ResetTrigger(HashToName(id));
     }
 
     /// <summary>A call that a clip makes at a time: a function name with an optional parameter.</summary>
@@ -182,9 +145,6 @@ namespace UnityEngine
             set => clipLength = Math.Max(0f, value);
         }
 
-        /// <summary>Samples per second.</summary>
-        public float frameRate { get; set; } = 60f;
-
         /// <summary>Whether the clip is for the legacy Animation component.</summary>
         public bool legacy { get; set; }
 
@@ -209,19 +169,8 @@ namespace UnityEngine
     /// <summary>The legacy animation player: plays a clip over its length and sends its events at their times.</summary>
     public sealed class Animation : Behaviour
     {
-        /// <summary>A named clip that the component can play.</summary>
-        [Serializable]
-        private sealed class Entry
-        {
-            public string name;
-            public AnimationClip clip;
-        }
-
         [SerializeField]
         private AnimationClip defaultClip;
-
-        [SerializeField]
-        private List<Entry> entries = new List<Entry>();
 
         [NonSerialized]
         private AnimationClip current;
@@ -239,34 +188,8 @@ namespace UnityEngine
             set => defaultClip = value;
         }
 
-        /// <summary>Whether a clip is playing.</summary>
-        public bool isPlaying => playing && isActiveAndEnabled;
-
-        /// <summary>Adds a clip under a name for Play(name).</summary>
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            if (clip == null) return;
-            entries.RemoveAll(e => e.name == newName);
-            entries.Add(new Entry { name = newName, clip = clip });
-        }
-
-        /// <summary>The clip added under the name (or the default clip of that name), or null.</summary>
-        public AnimationClip GetClip(string name) =>
-            entries.FirstOrDefault(e => e.name == name)?.clip ?? (defaultClip != null && defaultClip.name == name ? defaultClip : null);
-
         /// <summary>Plays the default clip from its start; false if there is none.</summary>
         public bool Play() => Begin(defaultClip);
-
-        /// <summary>Plays the named clip from its start; false if there is none.</summary>
-        public bool Play(string animation) => Begin(GetClip(animation));
-
-        /// <summary>Stops playing.</summary>
-        public void Stop()
-        {
-            playing = false;
-            current = null;
-            playTime = 0f;
-        }
 
         private bool Begin(AnimationClip toPlay)
         {
@@ -371,15 +294,6 @@ namespace UnityEngine
             inTangent = 0f;
             outTangent = 0f;
         }
-
-        /// <summary>A key with the given tangents.</summary>
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
     }
 
     /// <summary>A curve through keys, Hermite between them (straight where the tangents are the slope), flat outside them.</summary>
@@ -407,22 +321,6 @@ namespace UnityEngine
             set => curveKeys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray();
         }
 
-        /// <summary>The number of keys.</summary>
-        public int length => curveKeys.Length;
-
-        /// <summary>The key at the index.</summary>
-        public Keyframe this[int index] => curveKeys[index];
-
-        /// <summary>Adds a key; returns its index.</summary>
-        public int AddKey(Keyframe key)
-        {
-            keys = curveKeys.Append(key).ToArray();
-            return Array.FindIndex(curveKeys, k => k.time == key.time);
-        }
-
-        /// <summary>Adds a key with flat tangents; returns its index.</summary>
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
         /// <summary>The curve's value at the time.</summary>
         public float Evaluate(float time)
         {
@@ -446,36 +344,13 @@ namespace UnityEngine
             var h11 = t3 - t2;
             return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
         }
-
-        /// <summary>A straight line from (timeStart, valueStart) to (timeEnd, valueEnd).</summary>
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            var slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        /// <summary>An S-curve from (timeStart, valueStart) to (timeEnd, valueEnd) with flat ends.</summary>
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        /// <summary>A flat line at the value from timeStart to timeEnd.</summary>
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
     }
 }
 
 namespace UnityEngine.Animations
 {
     /// <summary>Axes that animation constraints act on (the namespace exists for src's using).</summary>
-    [Flags]
     public enum Axis
     {
-        None = 0,
-        X = 1,
-        Y = 2,
-        Z = 4
     }
 }

@@ -25,15 +25,6 @@ namespace UnityEngine
         public Type m_Type2;
 
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
-        }
     }
 
     /// <summary>Only one such component on an object.</summary>
@@ -46,7 +37,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     /// <summary>A heading above fields in the inspector.</summary>
@@ -86,30 +76,6 @@ namespace UnityEngine
         public MinAttribute(float min) { this.min = min; }
     }
 
-    /// <summary>Space between fields in the inspector.</summary>
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-    public class SpaceAttribute : PropertyAttribute
-    {
-        public readonly float height;
-
-        public SpaceAttribute() { height = 8; }
-
-        public SpaceAttribute(float height) { this.height = height; }
-    }
-
-    /// <summary>A multi-line text box in the inspector.</summary>
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public class TextAreaAttribute : PropertyAttribute
-    {
-        public TextAreaAttribute()
-        {
-        }
-
-        public TextAreaAttribute(int minLines, int maxLines)
-        {
-        }
-    }
-
     /// <summary>Hides a field in the inspector.</summary>
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, Inherited = true, AllowMultiple = false)]
     public sealed class HideInInspector : Attribute
@@ -122,7 +88,6 @@ namespace UnityEngine
     {
         public string fileName { get; set; }
         public string menuName { get; set; }
-        public int order { get; set; }
     }
 
     /// <summary>A menu entry that adds the component.</summary>
@@ -130,10 +95,6 @@ namespace UnityEngine
     public sealed class AddComponentMenu : Attribute
     {
         public AddComponentMenu(string menuName)
-        {
-        }
-
-        public AddComponentMenu(string menuName, int order)
         {
         }
     }
@@ -144,12 +105,6 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Runs the script in edit mode too.</summary>
-    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
-    public sealed class ExecuteInEditMode : Attribute
-    {
-    }
-
     /// <summary>A context-menu entry that calls the method.</summary>
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ContextMenu : Attribute
@@ -157,29 +112,6 @@ namespace UnityEngine
         public ContextMenu(string itemName)
         {
         }
-
-        public ContextMenu(string itemName, bool isValidateFunction)
-        {
-        }
-    }
-
-    /// <summary>A colour field shown with HDR range.</summary>
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class ColorUsageAttribute : PropertyAttribute
-    {
-        public ColorUsageAttribute(bool showAlpha)
-        {
-        }
-
-        public ColorUsageAttribute(bool showAlpha, bool hdr)
-        {
-        }
-    }
-
-    /// <summary>Keeps the method when stripping code.</summary>
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class PreserveAttribute : Attribute
-    {
     }
 }
 

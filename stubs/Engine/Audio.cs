@@ -10,7 +10,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         private int sampleCount;
-        private int channelCount = 1;
         private int sampleRate = 44100;
 
         private AudioClip()
@@ -24,22 +23,12 @@ namespace UnityEngine
             {
                 name = name,
                 sampleCount = Math.Max(0, lengthSamples),
-                channelCount = Math.Max(1, channels),
                 sampleRate = Math.Max(1, frequency)
             };
         }
 
         /// <summary>The length in seconds.</summary>
         public float length => (float)sampleCount / sampleRate;
-
-        /// <summary>The length in samples.</summary>
-        public int samples => sampleCount;
-
-        /// <summary>The number of channels.</summary>
-        public int channels => channelCount;
-
-        /// <summary>The sample rate in Hz.</summary>
-        public int frequency => sampleRate;
     }
 
     /// <summary>Plays clips: Play for its clip, PlayOneShot for extra sounds on top.</summary>
@@ -49,22 +38,10 @@ namespace UnityEngine
         private AudioClip sourceClip;
 
         [SerializeField]
-        private float sourceVolume = 1f;
-
-        [SerializeField]
         private float sourcePitch = 1f;
 
         [SerializeField]
-        private bool sourceLoop;
-
-        [SerializeField]
-        private float sourceSpatialBlend;
-
-        [SerializeField]
         private bool sourcePlayOnAwake = true;
-
-        [SerializeField]
-        private bool sourceMute;
 
         [NonSerialized]
         private bool playing;
@@ -88,34 +65,6 @@ namespace UnityEngine
             set => sourceClip = value;
         }
 
-        /// <summary>Volume, 0..1.</summary>
-        public float volume
-        {
-            get => sourceVolume;
-            set => sourceVolume = Mathf.Clamp01(value);
-        }
-
-        /// <summary>Playback speed; time runs this much faster.</summary>
-        public float pitch
-        {
-            get => sourcePitch;
-            set => sourcePitch = value;
-        }
-
-        /// <summary>Whether the clip starts over when it ends.</summary>
-        public bool loop
-        {
-            get => sourceLoop;
-            set => sourceLoop = value;
-        }
-
-        /// <summary>0 for 2D sound, 1 for 3D.</summary>
-        public float spatialBlend
-        {
-            get => sourceSpatialBlend;
-            set => sourceSpatialBlend = Mathf.Clamp01(value);
-        }
-
         /// <summary>Kept only: the stand-in does not start sources by itself.</summary>
         public bool playOnAwake
         {
@@ -123,22 +72,8 @@ namespace UnityEngine
             set => sourcePlayOnAwake = value;
         }
 
-        /// <summary>Whether the sound is muted (it still counts as playing).</summary>
-        public bool mute
-        {
-            get => sourceMute;
-            set => sourceMute = value;
-        }
-
         /// <summary>True from Play or PlayOneShot until the clip's length has passed (not while paused).</summary>
         public bool isPlaying => isActiveAndEnabled && ((playing && !paused) || oneShotsLeft.Count > 0);
-
-        /// <summary>The playback position in the clip, in seconds.</summary>
-        public float time
-        {
-            get => position;
-            set => position = sourceClip == null ? 0f : Mathf.Clamp(value, 0f, sourceClip.length);
-        }
 
         /// <summary>Plays the clip from its start.</summary>
         public void Play()
@@ -151,9 +86,6 @@ namespace UnityEngine
             Announce(sourceClip);
         }
 
-        /// <summary>Plays the clip after the delay (the delay is ignored: it plays at once).</summary>
-        public void Play(ulong delay) => Play();
-
         /// <summary>Stops the clip and the one-shots.</summary>
         public void Stop()
         {
@@ -162,15 +94,6 @@ namespace UnityEngine
             position = 0f;
             oneShotsLeft.Clear();
         }
-
-        /// <summary>Pauses the clip.</summary>
-        public void Pause()
-        {
-            if (playing) paused = true;
-        }
-
-        /// <summary>Resumes a paused clip.</summary>
-        public void UnPause() => paused = false;
 
         /// <summary>Plays the clip once on top of anything playing.</summary>
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
@@ -208,15 +131,8 @@ namespace UnityEngine
                 position += step;
                 if (position >= length - 1e-5f)
                 {
-                    if (sourceLoop && length > 0f)
-                    {
-                        position %= length;
-                    }
-                    else
-                    {
-                        playing = false;
-                        position = 0f;
-                    }
+                    playing = false;
+                    position = 0f;
                 }
             }
             for (var i = oneShotsLeft.Count - 1; i >= 0; i--)

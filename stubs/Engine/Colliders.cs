@@ -46,17 +46,6 @@ namespace UnityEngine
         /// <summary>The point of the collider nearest to the position (the position itself when inside).</summary>
         public Vector3 ClosestPoint(Vector3 position) => ClosestPointOnShape(position);
 
-        /// <summary>Casts the ray against this collider alone.</summary>
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default;
-            var dir = ray.direction.normalized;
-            if (!TakesPart || dir == Vector3.zero) return false;
-            if (!CastShape(ray.origin, dir, 0f, out var distance, out var normal) || distance > maxDistance) return false;
-            hitInfo = new RaycastHit(this, ray.origin + dir * distance, normal, distance);
-            return true;
-        }
-
         /// <summary>Enabled, not destroyed, on an active scene object (not a prefab asset), and with a shape.</summary>
         internal bool TakesPart =>
             !destroyed && colliderEnabled && gameObject != null && !gameObject.destroyed && gameObject.activeInHierarchy
@@ -143,13 +132,6 @@ namespace UnityEngine
         private Vector3 boxSize = Vector3.one;
         private bool boxFitted;
 
-        /// <summary>The box's centre in the object's space.</summary>
-        public Vector3 center
-        {
-            get => boxCenter;
-            set => boxCenter = value;
-        }
-
         /// <summary>The box's size in the object's space.</summary>
         public Vector3 size
         {
@@ -195,13 +177,6 @@ namespace UnityEngine
         private Vector3 sphereCenter = Vector3.zero;
         private float sphereRadius = 0.5f;
         private bool sphereFitted;
-
-        /// <summary>The sphere's centre in the object's space.</summary>
-        public Vector3 center
-        {
-            get => sphereCenter;
-            set => sphereCenter = value;
-        }
 
         /// <summary>The sphere's radius in the object's space.</summary>
         public float radius
@@ -259,13 +234,6 @@ namespace UnityEngine
         private int capsuleDirection = 1;
         private bool capsuleFitted;
 
-        /// <summary>The capsule's centre in the object's space.</summary>
-        public Vector3 center
-        {
-            get => capsuleCenter;
-            set => capsuleCenter = value;
-        }
-
         /// <summary>The radius of the capsule's ends and body.</summary>
         public float radius
         {
@@ -278,13 +246,6 @@ namespace UnityEngine
         {
             get => capsuleHeight;
             set => capsuleHeight = value;
-        }
-
-        /// <summary>The axis of the capsule: 0 = x, 1 = y, 2 = z.</summary>
-        public int direction
-        {
-            get => capsuleDirection;
-            set => capsuleDirection = value;
         }
 
         /// <summary>When first added to an object with a mesh, the capsule fits the mesh along its longest axis, as the engine does.</summary>
@@ -417,10 +378,7 @@ namespace UnityEngine
         private float controllerHeight = 2f;
         private float controllerRadius = 0.5f;
         private Vector3 controllerCenter = Vector3.zero;
-        private float controllerSlopeLimit = 45f;
         private float controllerStepOffset = 0.3f;
-        private float controllerSkinWidth = 0.08f;
-        private float controllerMinMoveDistance = 0.001f;
 
         [NonSerialized]
         private bool grounded;
@@ -445,49 +403,8 @@ namespace UnityEngine
             set => controllerRadius = value;
         }
 
-        /// <summary>The capsule's centre, an offset from the object's position.</summary>
-        public Vector3 center
-        {
-            get => controllerCenter;
-            set => controllerCenter = value;
-        }
-
-        /// <summary>The steepest slope climbed, in degrees (kept; slopes are not modelled).</summary>
-        public float slopeLimit
-        {
-            get => controllerSlopeLimit;
-            set => controllerSlopeLimit = value;
-        }
-
-        /// <summary>Obstacles whose top is at most this far above the capsule's bottom are stepped onto.</summary>
-        public float stepOffset
-        {
-            get => controllerStepOffset;
-            set => controllerStepOffset = value;
-        }
-
-        /// <summary>The engine's contact skin (kept; the moves here touch exactly).</summary>
-        public float skinWidth
-        {
-            get => controllerSkinWidth;
-            set => controllerSkinWidth = value;
-        }
-
-        /// <summary>The engine's least move (kept; every move is made here).</summary>
-        public float minMoveDistance
-        {
-            get => controllerMinMoveDistance;
-            set => controllerMinMoveDistance = value;
-        }
-
         /// <summary>Whether the last Move ended on something below.</summary>
         public bool isGrounded => grounded;
-
-        /// <summary>Where the last Move met other colliders.</summary>
-        public CollisionFlags collisionFlags => lastFlags;
-
-        /// <summary>The last Move's displacement over the frame's time.</summary>
-        public Vector3 velocity => lastVelocity;
 
         /// <summary>Moves by the motion: vertically first, stopping on the top of what is below or under what is above, then sideways, stopping at what is in the way.</summary>
         public CollisionFlags Move(Vector3 motion)
@@ -543,20 +460,12 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         private Vector2 colliderOffset = Vector2.zero;
-        private bool colliderIsTrigger;
 
         /// <summary>The shape's offset in the object's space.</summary>
         public Vector2 offset
         {
             get => colliderOffset;
             set => colliderOffset = value;
-        }
-
-        /// <summary>Whether it is a trigger (no effect).</summary>
-        public bool isTrigger
-        {
-            get => colliderIsTrigger;
-            set => colliderIsTrigger = value;
         }
     }
 

@@ -42,8 +42,6 @@ namespace UnityEngine
             public float Repeat;
         }
 
-        internal static bool IsBuilding => building > 0;
-
         // ---------------------------------------------------------------- scenes and building
 
         /// <summary>Registers the code that builds a scene under its name.</summary>
@@ -104,12 +102,6 @@ namespace UnityEngine
         internal static void RegisterAsset(Object asset) => assets.Add(asset);
 
         internal static IEnumerable<Object> Assets => assets.Where(a => !a.destroyed);
-
-        internal static void KeepOnLoad(Object obj)
-        {
-            var go = obj as GameObject ?? (obj as Component)?.gameObject;
-            if (go != null) keptOnLoad.Add(go.transform.root.gameObject);
-        }
 
         /// <summary>Scene objects that are not prefab assets and not destroyed.</summary>
         internal static IEnumerable<GameObject> LiveObjects() => objects.Where(g => !g.destroyed && !g.IsAsset);
@@ -588,10 +580,6 @@ namespace UnityEngine
             invokes.Add(new InvokeEntry { Target = target, Method = method, Time = Time.time + delay, Repeat = repeat });
         }
 
-        internal static void CancelInvoke(MonoBehaviour target, string method) => invokes.RemoveAll(i => i.Target == target && (method == null || i.Method == method));
-
-        internal static bool IsInvoking(MonoBehaviour target, string method) => invokes.Any(i => i.Target == target && i.Method == method);
-
         private static void StepInvokes()
         {
             foreach (var entry in invokes.ToList())
@@ -702,20 +690,14 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; } = 0.02f;
         public static float time { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
-        public static float unscaledDeltaTime => deltaTime;
         public static float unscaledTime => time;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeSinceLevelLoad => time;
-        public static int frameCount => Engine.FrameCount;
     }
 
     /// <summary>Prints the game's log lines to the engine's output.</summary>
     public static class Debug
     {
         public static void Log(object message) => Engine.Output.WriteLine(message);
-
-        public static void Log(object message, Object context) => Log(message);
 
         public static void LogWarning(object message) => Engine.Output.WriteLine("Warning: " + message);
 
@@ -726,26 +708,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => LogError(message);
 
         public static void LogException(Exception e) => Engine.Output.WriteLine("Exception: " + e);
-
-        public static void LogException(Exception e, Object context) => LogException(e);
-
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f)
-        {
-        }
     }
 }
 
@@ -755,8 +717,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex => 0;
-        public bool isLoaded => true;
     }
 
     /// <summary>Loads the scenes that the host registers.</summary>
@@ -765,7 +725,5 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => new Scene { name = Engine.ActiveScene };
 
         public static void LoadScene(string sceneName) => Engine.LoadScene(sceneName);
-
-        public static void LoadScene(int sceneBuildIndex) => Engine.LoadScene(Engine.ActiveScene);
     }
 }

@@ -95,12 +95,6 @@ namespace UnityEngine.EventSystems
         /// <summary>The object hit, or null.</summary>
         public GameObject gameObject { get; set; }
 
-        /// <summary>Distance from the screen (0 for the UI).</summary>
-        public float distance;
-
-        /// <summary>Position in the list of hits (0: the topmost).</summary>
-        public float index;
-
         /// <summary>Drawing depth: the hit graphic's place in the drawing order.</summary>
         public int depth;
 
@@ -115,15 +109,6 @@ namespace UnityEngine.EventSystems
 
         /// <summary>The camera of the hit canvas: null for an overlay canvas.</summary>
         internal Camera eventCamera;
-
-        /// <summary>Whether something was hit.</summary>
-        public bool isValid => gameObject != null;
-
-        /// <summary>Forgets the hit.</summary>
-        public void Clear() => this = default;
-
-        /// <summary>The hit object's name.</summary>
-        public override string ToString() => gameObject != null ? $"Name: {gameObject.name}" : "Name: none";
     }
 
     /// <summary>Base of the data that events carry.</summary>
@@ -140,9 +125,6 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Whether a handler marked it used.</summary>
         public bool used { get; private set; }
-
-        /// <summary>Marks the event used.</summary>
-        public void Use() => used = true;
 
         /// <summary>Clears the used mark.</summary>
         public void Reset() => used = false;
@@ -180,9 +162,6 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Where the button went down.</summary>
         public Vector2 pressPosition { get; set; }
-
-        /// <summary>The wheel's movement (not fed here).</summary>
-        public Vector2 scrollDelta { get; set; }
 
         /// <summary>What is under the pointer now.</summary>
         public RaycastResult pointerCurrentRaycast { get; set; }
@@ -238,18 +217,8 @@ namespace UnityEngine.EventSystems
         /// <summary>The camera of the canvas under the pointer: null for an overlay canvas.</summary>
         public Camera enterEventCamera => pointerCurrentRaycast.eventCamera;
 
-        /// <summary>The camera of the canvas pressed on: null for an overlay canvas.</summary>
-        public Camera pressEventCamera => pointerPressRaycast.eventCamera;
-
         /// <summary>Whether the pointer moved this frame.</summary>
         public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
-
-        /// <summary>Whether the wheel moved this frame.</summary>
-        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
-
-        /// <summary>The pointer's state on one line.</summary>
-        public override string ToString() =>
-            $"button {button}, position {position}, delta {delta}, over {(pointerCurrentRaycast.gameObject != null ? pointerCurrentRaycast.gameObject.name : "nothing")}, press {(pointerPress != null ? pointerPress.name : "none")}, dragging {dragging}";
     }
 
     /// <summary>The scene's event system. The pointer's events are dispatched each frame whether or not one is in the scene.</summary>

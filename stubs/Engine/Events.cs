@@ -15,9 +15,6 @@ namespace UnityEngine.Events
     /// <summary>A listener with two arguments.</summary>
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    /// <summary>A listener with three arguments.</summary>
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
     /// <summary>Base of the events: run-time listeners and persistent calls.</summary>
     [Serializable]
     public abstract class UnityEventBase
@@ -34,10 +31,6 @@ namespace UnityEngine.Events
             if (m == null) throw new ArgumentException($"{target.GetType().Name} has no method {methodName}");
             persistent.Add((target, m));
         }
-
-        public int GetPersistentEventCount() => persistent.Count;
-
-        public void RemoveAllListeners() => runtime.Clear();
 
         internal UnityEventBase CloneFor(Dictionary<Object, Object> map)
         {
@@ -110,16 +103,5 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0, T1> call) => runtime.Remove(call);
 
         public void Invoke(T0 arg0, T1 arg1) => InvokeAll(new object[] { arg0, arg1 });
-    }
-
-    /// <summary>An event with three arguments.</summary>
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) => runtime.Add(call);
-
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => runtime.Remove(call);
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) => InvokeAll(new object[] { arg0, arg1, arg2 });
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the engine's input (UnityEngine.Input and UnityEngine.InputSystem's PlayerInput): it reads
 // what the host sets each frame from its typed commands.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -9,8 +8,7 @@ namespace UnityEngine
     public enum CursorLockMode
     {
         None,
-        Locked,
-        Confined
+        Locked
     }
 
     /// <summary>The mouse cursor's state.</summary>
@@ -35,15 +33,9 @@ namespace UnityEngine
 
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
 
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-
         public static bool GetButton(string buttonName) => held.Contains(buttonName) || downThisFrame.Contains(buttonName);
 
         public static bool GetButtonDown(string buttonName) => downThisFrame.Contains(buttonName);
-
-        public static bool GetButtonUp(string buttonName) => upThisFrame.Contains(buttonName);
-
-        public static bool GetMouseButton(int button) => mouseHeld[button] || mouseDown[button];
 
         public static bool GetMouseButtonDown(int button) => mouseDown[button];
 
@@ -125,8 +117,6 @@ namespace UnityEngine.InputSystem
             if (typeof(T) == typeof(Vector2) && value is float f) return (T)(object)new Vector2(0, f);
             return default;
         }
-
-        public object Get() => value;
 
         public bool isPressed => value is bool b ? b : value is float f ? f > 0.5f : value is Vector2 v && v.sqrMagnitude > 0;
     }

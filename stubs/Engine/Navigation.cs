@@ -18,21 +18,6 @@ namespace UnityEngine.AI
         PathInvalid = 2
     }
 
-    /// <summary>Quality of an agent's avoidance of other agents (no effect here).</summary>
-    public enum ObstacleAvoidanceType
-    {
-        /// <summary>No avoidance.</summary>
-        NoObstacleAvoidance = 0,
-        /// <summary>Low quality.</summary>
-        LowQualityObstacleAvoidance = 1,
-        /// <summary>Medium quality.</summary>
-        MedQualityObstacleAvoidance = 2,
-        /// <summary>Good quality.</summary>
-        GoodQualityObstacleAvoidance = 3,
-        /// <summary>High quality.</summary>
-        HighQualityObstacleAvoidance = 4
-    }
-
     /// <summary>The result of a NavMesh query.</summary>
     public struct NavMeshHit
     {
@@ -91,13 +76,6 @@ namespace UnityEngine.AI
 
         /// <summary>How far the path gets.</summary>
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-
-        /// <summary>Empties the path.</summary>
-        public void ClearCorners()
-        {
-            cornerList.Clear();
-            status = NavMeshPathStatus.PathInvalid;
-        }
     }
 
     /// <summary>Queries over the walkable areas, and the host's declaration of them.</summary>
@@ -509,12 +487,9 @@ namespace UnityEngine.AI
         [SerializeField] private float baseOffsetValue;
         [SerializeField] private float speedValue = 3.5f;
         [SerializeField] private float angularSpeedValue = 120f;
-        [SerializeField] private float accelerationValue = 8f;
         [SerializeField] private float stoppingDistanceValue;
-        [SerializeField] private bool autoBrakingValue = true;
         [SerializeField] private float radiusValue = 0.5f;
         [SerializeField] private float heightValue = 2f;
-        [SerializeField] private ObstacleAvoidanceType obstacleAvoidanceTypeValue = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
         [SerializeField] private int areaMaskValue = NavMesh.AllAreas;
         [SerializeField] private bool updateRotationValue = true;
 
@@ -538,17 +513,8 @@ namespace UnityEngine.AI
         /// <summary>Walking speed, units per second.</summary>
         public float speed { get => speedValue; set => speedValue = value; }
 
-        /// <summary>Turning speed, degrees per second.</summary>
-        public float angularSpeed { get => angularSpeedValue; set => angularSpeedValue = value; }
-
-        /// <summary>Acceleration (the agent reaches its speed at once here).</summary>
-        public float acceleration { get => accelerationValue; set => accelerationValue = value; }
-
         /// <summary>It stops when this close to the destination along its path.</summary>
         public float stoppingDistance { get => stoppingDistanceValue; set => stoppingDistanceValue = value; }
-
-        /// <summary>Whether it slows before the destination (no effect here).</summary>
-        public bool autoBraking { get => autoBrakingValue; set => autoBrakingValue = value; }
 
         /// <summary>The agent's radius.</summary>
         public float radius { get => radiusValue; set => radiusValue = value; }
@@ -556,14 +522,8 @@ namespace UnityEngine.AI
         /// <summary>The agent's height.</summary>
         public float height { get => heightValue; set => heightValue = value; }
 
-        /// <summary>Avoidance quality (no effect here).</summary>
-        public ObstacleAvoidanceType obstacleAvoidanceType { get => obstacleAvoidanceTypeValue; set => obstacleAvoidanceTypeValue = value; }
-
         /// <summary>The area types it walks on.</summary>
         public int areaMask { get => areaMaskValue; set => areaMaskValue = value; }
-
-        /// <summary>Whether it turns its transform to face the way it moves.</summary>
-        public bool updateRotation { get => updateRotationValue; set => updateRotationValue = value; }
 
         /// <summary>Whether it holds its movement (the path is kept).</summary>
         public bool isStopped

@@ -26,8 +26,6 @@ namespace UnityEngine
             set => objectName = value;
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() => instanceId;
 
         public static bool operator ==(Object a, Object b)
@@ -55,56 +53,17 @@ namespace UnityEngine
         /// <summary>Destroys the object at the end of the frame (or after the delay).</summary>
         public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
 
-        public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
-
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-
-        public static void DontDestroyOnLoad(Object obj) => Engine.KeepOnLoad(obj);
-
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Instantiate(original, null, false, null);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Instantiate(original, parent, false, null);
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Instantiate(original, parent, worldPositionStays, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Engine.Instantiate(original, null, true, (position, rotation));
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             (T)Engine.Instantiate(original, parent, true, (position, rotation));
-
-        public static Object Instantiate(Object original) => Engine.Instantiate(original, null, false, null);
 
         /// <summary>The scene's active objects of the type.</summary>
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindLive(typeof(T), false).Cast<T>().ToArray();
 
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Engine.FindLive(typeof(T), includeInactive).Cast<T>().ToArray();
-
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode mode) where T : Object => FindObjectsOfType<T>();
-
         public static T FindObjectOfType<T>() where T : Object => (T)Engine.FindLive(typeof(T), false).FirstOrDefault();
-
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
-
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
-    }
-
-    /// <summary>Flags that the engine's editor reads; no effect here.</summary>
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSave = 52,
-        HideAndDontSave = 61
-    }
-
-    /// <summary>Sort order for FindObjectsByType.</summary>
-    public enum FindObjectsSortMode
-    {
-        None,
-        InstanceID
     }
 
     /// <summary>An object of the scene: a transform and its components.</summary>
@@ -115,10 +74,6 @@ namespace UnityEngine
         internal bool isPrefabAsset;
         private string objectTag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -126,14 +81,6 @@ namespace UnityEngine
             Attach(t);
             transform = t;
             Engine.Register(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var type in components)
-            {
-                AddComponent(type);
-            }
         }
 
         public Transform transform { get; internal set; }
@@ -147,10 +94,6 @@ namespace UnityEngine
         }
 
         public int layer { get; set; }
-
-        public bool isStatic { get; set; }
-
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         public bool activeSelf => active;
 
@@ -221,20 +164,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string typeName) => components.FirstOrDefault(c => c.GetType().Name == typeName);
-
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
             return component != null && (component is not Object o || o);
-        }
-
-        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(components.OfType<T>());
         }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -248,19 +181,6 @@ namespace UnityEngine
                 if (c != null) return c;
             }
             return default;
-        }
-
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            foreach (var go in Engine.Walk(this))
-            {
-                if (!includeInactive && !go.activeInHierarchy) continue;
-                var c = go.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
         }
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -289,27 +209,6 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            for (var t = transform; t != null; t = t.parentInternal)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-                list.AddRange(t.gameObject.components.OfType<T>());
-            }
-            return list.ToArray();
-        }
-
-        public void SendMessage(string methodName) => Engine.SendToObject(this, methodName, null);
-
-        public void SendMessage(string methodName, object value) => Engine.SendToObject(this, methodName, value);
-
-        public void SendMessage(string methodName, SendMessageOptions options) => Engine.SendToObject(this, methodName, null);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.SendToObject(this, methodName, value);
-
         public void BroadcastMessage(string methodName, object value = null)
         {
             foreach (var go in Engine.Walk(this).ToList())
@@ -321,18 +220,13 @@ namespace UnityEngine
         /// <summary>The first active scene object with the name.</summary>
         public static GameObject Find(string name) => Engine.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
         public static GameObject FindGameObjectWithTag(string tag) => Engine.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.CompareTag(tag));
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.LiveObjects().Where(g => g.activeInHierarchy && g.CompareTag(tag)).ToArray();
     }
 
     /// <summary>Options of SendMessage.</summary>
     public enum SendMessageOptions
     {
-        RequireReceiver,
-        DontRequireReceiver
+        RequireReceiver
     }
 
     /// <summary>A part of a GameObject.</summary>
@@ -358,33 +252,15 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-
         public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
 
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-
-        public void GetComponents<T>(List<T> results) => gameObject.GetComponents(results);
-
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>(false);
-
-        public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
 
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-
-        public T GetComponentInParent<T>(bool includeInactive) => gameObject.GetComponentInParent<T>(includeInactive);
-
-        public T[] GetComponentsInParent<T>() => gameObject.GetComponentsInParent<T>();
-
-        public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
-
-        public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
-
-        public void BroadcastMessage(string methodName, object value = null) => gameObject.BroadcastMessage(methodName, value);
 
         /// <summary>Called by the engine each frame for engine components (agents, sounds, animators).</summary>
         internal virtual void EngineTick(float deltaTime)
@@ -426,29 +302,11 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(this, routine, null);
-
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, null, routine);
 
         public void StopAllCoroutines() => Engine.StopAllCoroutines(this);
 
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.Invoke(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => Engine.CancelInvoke(this, null);
-
-        public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     /// <summary>A data asset.</summary>
@@ -495,16 +353,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    /// <summary>Resumes the coroutine at the end of the frame (here, the next frame).</summary>
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    /// <summary>Resumes the coroutine at the next physics step (here, the next frame).</summary>
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     /// <summary>A yield instruction that holds the coroutine while keepWaiting is true.</summary>
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -517,35 +365,5 @@ namespace UnityEngine
         public void Reset()
         {
         }
-    }
-
-    /// <summary>Holds the coroutine until the condition is true.</summary>
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-
-        public override bool keepWaiting => !predicate();
-    }
-
-    /// <summary>Holds the coroutine while the condition is true.</summary>
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-
-        public override bool keepWaiting => predicate();
-    }
-
-    /// <summary>Resumes the coroutine after that much real time (game time here).</summary>
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float until;
-
-        public WaitForSecondsRealtime(float time) { until = Time.time + time; }
-
-        public override bool keepWaiting => Time.time < until - 1e-5f;
     }
 }

@@ -41,37 +41,12 @@ namespace UnityEngine
             return names;
         }
 
-        /// <summary>Declares the name of a layer (0..31), as the project's tag manager does.</summary>
-        public static void SetLayerName(int layer, string name)
-        {
-            if (layer < 0 || layer > 31) throw new ArgumentOutOfRangeException(nameof(layer));
-            layerNames[layer] = string.IsNullOrEmpty(name) ? null : name;
-        }
-
-        /// <summary>The name of the layer, or an empty string when it has none.</summary>
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layerNames[layer] ?? "" : "";
-
         /// <summary>The index of the named layer, or -1.</summary>
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName)) return -1;
             return Array.IndexOf(layerNames, layerName);
         }
-
-        /// <summary>The mask of the named layers; unknown names add nothing.</summary>
-        public static int GetMask(params string[] layerNames)
-        {
-            var mask = 0;
-            foreach (var n in layerNames ?? new string[0])
-            {
-                var layer = NameToLayer(n);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
-        }
-
-        /// <summary>The mask's bits.</summary>
-        public override string ToString() => m_Mask.ToString();
     }
 
     /// <summary>Whether a query hits trigger colliders.</summary>
@@ -88,11 +63,8 @@ namespace UnityEngine
     {
         None = 0,
         Sides = 1,
-        CollidedSides = 1,
         Above = 2,
-        CollidedAbove = 2,
-        Below = 4,
-        CollidedBelow = 4
+        Below = 4
     }
 
     /// <summary>What a ray or sphere cast met.</summary>
@@ -135,9 +107,6 @@ namespace UnityEngine
         /// <summary>The collider that was hit.</summary>
         public Collider collider => m_Collider;
 
-        /// <summary>The Rigidbody of the collider that was hit, or null.</summary>
-        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
-
         /// <summary>The transform of the hit collider's Rigidbody, or of the collider when it has none.</summary>
         public Transform transform
         {
@@ -155,12 +124,6 @@ namespace UnityEngine
     {
         /// <summary>The mask of every layer but Ignore Raycast.</summary>
         public const int DefaultRaycastLayers = -5;
-
-        /// <summary>The mask of the Ignore Raycast layer.</summary>
-        public const int IgnoreRaycastLayer = 4;
-
-        /// <summary>The mask of every layer.</summary>
-        public const int AllLayers = -1;
 
         /// <summary>The acceleration of falling bodies.</summary>
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
@@ -203,13 +166,6 @@ namespace UnityEngine
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return CastAll(origin, direction, 0f, maxDistance, layerMask, queryTriggerInteraction).ToArray();
-        }
-
-        /// <summary>Every collider that the ray meets within the distance, in no particular order.</summary>
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return CastAll(ray.origin, ray.direction, 0f, maxDistance, layerMask, queryTriggerInteraction).ToArray();
         }
 
         /// <summary>The nearest collider that a sphere moved along the ray meets (a ray against shapes grown by the radius); colliders the sphere overlaps at the start are not hit.</summary>

@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -54,9 +53,6 @@ namespace UnityEngine
             }
             return id;
         }
-
-        /// <summary>The name behind a property id.</summary>
-        internal static string PropertyName(int id) => propertyNames.TryGetValue(id, out var name) ? name : "#" + id;
     }
 
     /// <summary>A material: a shader with property values and keywords.</summary>
@@ -91,13 +87,6 @@ namespace UnityEngine
             name = source.name;
         }
 
-        /// <summary>The material's shader.</summary>
-        public Shader shader
-        {
-            get => materialShader;
-            set => materialShader = value;
-        }
-
         /// <summary>The main colour ("_Color"); white until set.</summary>
         public Color color
         {
@@ -112,70 +101,17 @@ namespace UnityEngine
             set => queue = value;
         }
 
-        /// <summary>The enabled keywords.</summary>
-        public string[] shaderKeywords
-        {
-            get => keywords.ToArray();
-            set => keywords = new HashSet<string>(value ?? new string[0]);
-        }
-
         /// <summary>Sets a float property.</summary>
         public void SetFloat(string name, float value) => floats = new Dictionary<string, float>(floats) { [name] = value };
-
-        /// <summary>Sets a float property by id.</summary>
-        public void SetFloat(int nameID, float value) => SetFloat(Shader.PropertyName(nameID), value);
-
-        /// <summary>A float property, 0 if unset.</summary>
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
-
-        /// <summary>A float property by id.</summary>
-        public float GetFloat(int nameID) => GetFloat(Shader.PropertyName(nameID));
 
         /// <summary>Sets an int property (kept as a float, as the engine does).</summary>
         public void SetInt(string name, int value) => SetFloat(name, value);
 
-        /// <summary>Sets an int property by id.</summary>
-        public void SetInt(int nameID, int value) => SetFloat(nameID, value);
-
-        /// <summary>An int property, 0 if unset.</summary>
-        public int GetInt(string name) => (int)GetFloat(name);
-
-        /// <summary>An int property by id.</summary>
-        public int GetInt(int nameID) => (int)GetFloat(nameID);
-
         /// <summary>Sets a colour property.</summary>
         public void SetColor(string name, Color value) => SetVector(name, value);
 
-        /// <summary>Sets a colour property by id.</summary>
-        public void SetColor(int nameID, Color value) => SetVector(nameID, value);
-
-        /// <summary>A colour property, clear if unset (white for "_Color").</summary>
-        public Color GetColor(string name)
-        {
-            if (name == "_Color") return color;
-            return vectors.TryGetValue(name, out var v) ? ToColor(v) : Color.clear;
-        }
-
-        /// <summary>A colour property by id.</summary>
-        public Color GetColor(int nameID) => GetColor(Shader.PropertyName(nameID));
-
         /// <summary>Sets a vector property.</summary>
         public void SetVector(string name, Vector4 value) => vectors = new Dictionary<string, Vector4>(vectors) { [name] = value };
-
-        /// <summary>Sets a vector property by id.</summary>
-        public void SetVector(int nameID, Vector4 value) => SetVector(Shader.PropertyName(nameID), value);
-
-        /// <summary>A vector property, zero if unset.</summary>
-        public Vector4 GetVector(string name) => vectors.TryGetValue(name, out var v) ? v : Vector4.zero;
-
-        /// <summary>A vector property by id.</summary>
-        public Vector4 GetVector(int nameID) => GetVector(Shader.PropertyName(nameID));
-
-        /// <summary>Whether the property has been given a value.</summary>
-        public bool HasProperty(string name) => floats.ContainsKey(name) || vectors.ContainsKey(name);
-
-        /// <summary>Whether the property has been given a value, by id.</summary>
-        public bool HasProperty(int nameID) => HasProperty(Shader.PropertyName(nameID));
 
         /// <summary>Turns a shader keyword on.</summary>
         public void EnableKeyword(string keyword) => keywords = new HashSet<string>(keywords) { keyword };
@@ -188,9 +124,6 @@ namespace UnityEngine
             keywords = set;
         }
 
-        /// <summary>Whether the keyword is on.</summary>
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
-
         internal static Color ToColor(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
     }
 
@@ -198,12 +131,6 @@ namespace UnityEngine
     public sealed class MaterialPropertyBlock
     {
         private readonly Dictionary<int, object> values = new Dictionary<int, object>();
-
-        /// <summary>Whether no value is set.</summary>
-        public bool isEmpty => values.Count == 0;
-
-        /// <summary>Removes every value.</summary>
-        public void Clear() => values.Clear();
 
         /// <summary>Sets a float value.</summary>
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
@@ -229,18 +156,6 @@ namespace UnityEngine
         /// <summary>A vector value by id.</summary>
         public Vector4 GetVector(int nameID) => values.TryGetValue(nameID, out var v) && v is Vector4 x ? x : Vector4.zero;
 
-        /// <summary>Sets a colour value.</summary>
-        public void SetColor(string name, Color value) => SetVector(name, value);
-
-        /// <summary>Sets a colour value by id.</summary>
-        public void SetColor(int nameID, Color value) => SetVector(nameID, value);
-
-        /// <summary>A colour value, clear if unset.</summary>
-        public Color GetColor(string name) => Material.ToColor(GetVector(name));
-
-        /// <summary>A colour value by id.</summary>
-        public Color GetColor(int nameID) => Material.ToColor(GetVector(nameID));
-
         internal void CopyFrom(MaterialPropertyBlock other)
         {
             values.Clear();
@@ -263,9 +178,6 @@ namespace UnityEngine
         public Mesh()
         {
         }
-
-        /// <summary>The number of vertices.</summary>
-        public int vertexCount => meshVertices.Length;
 
         /// <summary>A copy of the vertices; setting them also fits the bounds to them.</summary>
         public Vector3[] vertices
@@ -304,92 +216,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The number of sub-meshes; growing adds empty ones.</summary>
-        public int subMeshCount
-        {
-            get => subMeshes.Length;
-            set
-            {
-                var count = Math.Max(0, value);
-                var list = new int[count][];
-                for (var i = 0; i < count; i++) list[i] = i < subMeshes.Length ? subMeshes[i] : new int[0];
-                subMeshes = list;
-            }
-        }
-
         /// <summary>The box around the vertices in the mesh's own space.</summary>
         public Bounds bounds
         {
             get => meshBounds;
             set => meshBounds = value;
-        }
-
-        /// <summary>Sets one sub-mesh's triangles (the sub-mesh must exist).</summary>
-        public void SetTriangles(int[] triangles, int submesh, bool calculateBounds = true, int baseVertex = 0)
-        {
-            if (submesh < 0 || submesh >= subMeshes.Length)
-            {
-                Debug.LogError("Failed setting triangles. Submesh index is out of bounds.");
-                return;
-            }
-            var shifted = (triangles ?? new int[0]).Select(i => i + baseVertex).ToArray();
-            if (!CheckIndices(shifted)) return;
-            var list = (int[][])subMeshes.Clone();
-            list[submesh] = shifted;
-            subMeshes = list;
-            if (calculateBounds) RecalculateBounds();
-        }
-
-        /// <summary>Sets one sub-mesh's triangles from a list.</summary>
-        public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds = true, int baseVertex = 0) =>
-            SetTriangles(triangles?.ToArray(), submesh, calculateBounds, baseVertex);
-
-        /// <summary>A copy of one sub-mesh's triangles.</summary>
-        public int[] GetTriangles(int submesh)
-        {
-            if (submesh < 0 || submesh >= subMeshes.Length)
-            {
-                Debug.LogError("Failed getting triangles. Submesh index is out of bounds.");
-                return new int[0];
-            }
-            return (int[])subMeshes[submesh].Clone();
-        }
-
-        /// <summary>Fills the list with one sub-mesh's triangles.</summary>
-        public void GetTriangles(List<int> triangles, int submesh)
-        {
-            triangles.Clear();
-            triangles.AddRange(GetTriangles(submesh));
-        }
-
-        /// <summary>Sets the vertices from a list.</summary>
-        public void SetVertices(List<Vector3> inVertices) => vertices = inVertices?.ToArray();
-
-        /// <summary>Fills the list with the vertices.</summary>
-        public void GetVertices(List<Vector3> result)
-        {
-            result.Clear();
-            result.AddRange(meshVertices);
-        }
-
-        /// <summary>Sets the normals from a list.</summary>
-        public void SetNormals(List<Vector3> inNormals) => normals = inNormals?.ToArray();
-
-        /// <summary>Fills the list with the normals.</summary>
-        public void GetNormals(List<Vector3> result)
-        {
-            result.Clear();
-            result.AddRange(meshNormals);
-        }
-
-        /// <summary>Sets a UV channel (0..7) from a list.</summary>
-        public void SetUVs(int channel, List<Vector2> uvs) => SetUvChannel(channel, uvs?.ToArray());
-
-        /// <summary>Fills the list with a UV channel.</summary>
-        public void GetUVs(int channel, List<Vector2> result)
-        {
-            result.Clear();
-            if (channel >= 0 && channel < meshUvs.Length && meshUvs[channel] != null) result.AddRange(meshUvs[channel]);
         }
 
         /// <summary>Fits the bounds to the vertices.</summary>
@@ -431,16 +262,6 @@ namespace UnityEngine
             }
             for (var i = 0; i < result.Length; i++) result[i] = result[i].normalized;
             meshNormals = result;
-        }
-
-        /// <summary>Empties the mesh: no vertices, no triangles, one sub-mesh.</summary>
-        public void Clear()
-        {
-            meshVertices = new Vector3[0];
-            meshNormals = new Vector3[0];
-            meshUvs = new Vector2[8][];
-            subMeshes = new[] { new int[0] };
-            meshBounds = new Bounds(Vector3.zero, Vector3.zero);
         }
 
         private void SetUvChannel(int channel, Vector2[] values)
@@ -539,13 +360,6 @@ namespace UnityEngine
             set => rendererMaterials = value == null ? new Material[0] : (Material[])value.Clone();
         }
 
-        /// <summary>A copy of the material array (the shared assets).</summary>
-        public Material[] sharedMaterials
-        {
-            get => (Material[])rendererMaterials.Clone();
-            set => materials = value;
-        }
-
         /// <summary>The first material, shared with whatever else uses it.</summary>
         public Material sharedMaterial
         {
@@ -619,9 +433,6 @@ namespace UnityEngine
             block.CopyFrom(properties);
         }
 
-        /// <summary>Whether a property block with values is set.</summary>
-        public bool HasPropertyBlock() => block != null && !block.isEmpty;
-
         private void SetFirst(Material value)
         {
             if (rendererMaterials.Length == 0)
@@ -644,10 +455,7 @@ namespace UnityEngine
     public enum LightType
     {
         Spot = 0,
-        Directional = 1,
-        Point = 2,
-        Rectangle = 3,
-        Disc = 4
+        Point = 2
     }
 
     /// <summary>A light; it lights nothing, its values are kept.</summary>
@@ -658,9 +466,6 @@ namespace UnityEngine
 
         [SerializeField]
         private float lightIntensity = 1f;
-
-        [SerializeField]
-        private Color lightColor = Color.white;
 
         [SerializeField]
         private float lightRange = 10f;
@@ -680,13 +485,6 @@ namespace UnityEngine
         {
             get => lightIntensity;
             set => lightIntensity = value;
-        }
-
-        /// <summary>The colour.</summary>
-        public Color color
-        {
-            get => lightColor;
-            set => lightColor = value;
         }
 
         /// <summary>The reach of a point or spot light.</summary>
@@ -713,9 +511,6 @@ namespace UnityEngine
         [SerializeField]
         private float near = 0.3f;
 
-        [SerializeField]
-        private float far = 1000f;
-
         /// <summary>The enabled camera on an active object tagged MainCamera, or null.</summary>
         public static Camera main
         {
@@ -731,27 +526,6 @@ namespace UnityEngine
                 }
                 return null;
             }
-        }
-
-        /// <summary>The vertical field of view in degrees.</summary>
-        public float fieldOfView
-        {
-            get => fov;
-            set => fov = value;
-        }
-
-        /// <summary>The near clip distance.</summary>
-        public float nearClipPlane
-        {
-            get => near;
-            set => near = value;
-        }
-
-        /// <summary>The far clip distance.</summary>
-        public float farClipPlane
-        {
-            get => far;
-            set => far = value;
         }
 
         /// <summary>The screen's width in pixels.</summary>
@@ -773,13 +547,6 @@ namespace UnityEngine
             var x = 0.5f + local.x / (d * tanHalf * aspect) * 0.5f;
             var y = 0.5f + local.y / (d * tanHalf) * 0.5f;
             return new Vector3(x, y, depth);
-        }
-
-        /// <summary>Screen pixels (origin bottom left) with z the depth along the camera's forward.</summary>
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            var v = WorldToViewportPoint(position);
-            return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
 
         /// <summary>The ray from the camera through the screen pixel, starting on the near plane.</summary>
@@ -806,32 +573,12 @@ namespace UnityEngine
         }
 
         /// <summary>Draws nothing.</summary>
-        public static void DrawWireSphere(Vector3 center, float radius)
-        {
-        }
-
-        /// <summary>Draws nothing.</summary>
-        public static void DrawLine(Vector3 from, Vector3 to)
-        {
-        }
-
-        /// <summary>Draws nothing.</summary>
         public static void DrawCube(Vector3 center, Vector3 size)
         {
         }
 
         /// <summary>Draws nothing.</summary>
         public static void DrawWireCube(Vector3 center, Vector3 size)
-        {
-        }
-
-        /// <summary>Draws nothing.</summary>
-        public static void DrawRay(Vector3 from, Vector3 direction)
-        {
-        }
-
-        /// <summary>Draws nothing.</summary>
-        public static void DrawRay(Ray r)
         {
         }
     }
@@ -854,12 +601,6 @@ namespace UnityEngine
 
         /// <summary>The text.</summary>
         public string text => content;
-
-        /// <summary>The text's UTF-8 bytes.</summary>
-        public byte[] bytes => Encoding.UTF8.GetBytes(content);
-
-        /// <summary>The text.</summary>
-        public override string ToString() => content;
     }
 
     /// <summary>A set of rendering layers (bit i = layer i); the names are those the host declares.</summary>
@@ -875,13 +616,6 @@ namespace UnityEngine
         public RenderingLayerMask(uint bits)
         {
             m_Bits = bits;
-        }
-
-        /// <summary>The bits.</summary>
-        public uint value
-        {
-            get => m_Bits;
-            set => m_Bits = value;
         }
 
         /// <summary>Declares a rendering layer's name, as the project's settings do.</summary>
@@ -902,26 +636,11 @@ namespace UnityEngine
             return mask;
         }
 
-        /// <summary>The index of the named layer, or -1.</summary>
-        public static int NameToRenderingLayer(string name) => name != null && layerIndices.TryGetValue(name, out var i) ? i : -1;
-
-        /// <summary>The name of the layer at the index, or an empty string.</summary>
-        public static string RenderingLayerToName(int index) => layerIndices.FirstOrDefault(p => p.Value == index).Key ?? "";
-
         /// <summary>The mask's bits.</summary>
         public static implicit operator uint(RenderingLayerMask mask) => mask.m_Bits;
 
         /// <summary>A mask with these bits.</summary>
         public static implicit operator RenderingLayerMask(uint bits) => new RenderingLayerMask(bits);
-
-        /// <summary>The mask's bits as an int.</summary>
-        public static implicit operator int(RenderingLayerMask mask) => unchecked((int)mask.m_Bits);
-
-        /// <summary>A mask with these bits, from an int.</summary>
-        public static implicit operator RenderingLayerMask(int bits) => new RenderingLayerMask(unchecked((uint)bits));
-
-        /// <summary>The bits in hexadecimal.</summary>
-        public override string ToString() => "0x" + m_Bits.ToString("X");
     }
 
     /// <summary>The built-in shapes.</summary>
@@ -931,8 +650,7 @@ namespace UnityEngine
         Capsule = 1,
         Cylinder = 2,
         Cube = 3,
-        Plane = 4,
-        Quad = 5
+        Plane = 4
     }
 
     /// <summary>GameObject's part that makes the built-in shapes.</summary>
@@ -1181,16 +899,7 @@ namespace UnityEngine.Rendering
     /// <summary>Blend factors of a shader's blending.</summary>
     public enum BlendMode
     {
-        Zero = 0,
-        One = 1,
-        DstColor = 2,
-        SrcColor = 3,
-        OneMinusDstColor = 4,
         SrcAlpha = 5,
-        OneMinusSrcColor = 6,
-        DstAlpha = 7,
-        OneMinusDstAlpha = 8,
-        SrcAlphaSaturate = 9,
         OneMinusSrcAlpha = 10
     }
 }

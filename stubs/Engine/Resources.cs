@@ -13,8 +13,6 @@ namespace UnityEngine
             return Engine.Assets.OfType<T>().FirstOrDefault(a => a.name == name);
         }
 
-        public static Object Load(string path) => Load<Object>(path);
-
         /// <summary>Every object of the type: assets, prefabs and scene objects.</summary>
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Engine.FindAll(typeof(T)).OfType<T>().ToArray();
     }

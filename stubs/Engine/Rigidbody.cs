@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         Force = 0,
         Impulse = 1,
-        VelocityChange = 2,
         Acceleration = 5
     }
 
@@ -25,27 +24,20 @@ namespace UnityEngine
         FreezePositionZ = 8,
         FreezeRotationX = 16,
         FreezeRotationY = 32,
-        FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
-        FreezeAll = 126
+        FreezeRotationZ = 64
     }
 
     /// <summary>How a body's drawn pose is smoothed (no effect here).</summary>
     public enum RigidbodyInterpolation
     {
-        None = 0,
-        Interpolate = 1,
-        Extrapolate = 2
+        None = 0
     }
 
     /// <summary>How a body's collisions are found (no effect here).</summary>
     public enum CollisionDetectionMode
     {
         Discrete = 0,
-        Continuous = 1,
-        ContinuousDynamic = 2,
-        ContinuousSpeculative = 3
+        Continuous = 1
     }
 
     /// <summary>A body moved by physics: gravity, forces and its velocity, stopped by other colliders.</summary>
@@ -56,7 +48,6 @@ namespace UnityEngine
         private const float GroundFriction = 0.6f;
 
         private float bodyMass = 1f;
-        private float bodyDrag;
         private float bodyAngularDrag = 0.05f;
         private bool bodyUseGravity = true;
         private bool bodyIsKinematic;
@@ -73,27 +64,6 @@ namespace UnityEngine
         [NonSerialized]
         private bool bodyGrounded;
 
-        /// <summary>The body's mass (forces divide by it).</summary>
-        public float mass
-        {
-            get => bodyMass;
-            set => bodyMass = Math.Max(1e-7f, value);
-        }
-
-        /// <summary>Linear damping: the velocity falls by this fraction each second.</summary>
-        public float drag
-        {
-            get => bodyDrag;
-            set => bodyDrag = Math.Max(0f, value);
-        }
-
-        /// <summary>Angular damping.</summary>
-        public float angularDrag
-        {
-            get => bodyAngularDrag;
-            set => bodyAngularDrag = Math.Max(0f, value);
-        }
-
         /// <summary>Whether gravity pulls the body.</summary>
         public bool useGravity
         {
@@ -106,13 +76,6 @@ namespace UnityEngine
         {
             get => bodyIsKinematic;
             set => bodyIsKinematic = value;
-        }
-
-        /// <summary>Axes along or about which the body does not move.</summary>
-        public RigidbodyConstraints constraints
-        {
-            get => bodyConstraints;
-            set => bodyConstraints = value;
         }
 
         /// <summary>Pose smoothing (kept, no effect).</summary>
@@ -136,27 +99,6 @@ namespace UnityEngine
             set => bodyVelocity = value;
         }
 
-        /// <summary>The body's spin in radians per second about a world axis.</summary>
-        public Vector3 angularVelocity
-        {
-            get => bodyAngularVelocity;
-            set => bodyAngularVelocity = value;
-        }
-
-        /// <summary>The body's position (its transform's).</summary>
-        public Vector3 position
-        {
-            get => transform.position;
-            set => transform.position = value;
-        }
-
-        /// <summary>The body's rotation (its transform's).</summary>
-        public Quaternion rotation
-        {
-            get => transform.rotation;
-            set => transform.rotation = value;
-        }
-
         /// <summary>Adds a force (by default over one physics step) to the velocity; kinematic bodies ignore it.</summary>
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -177,9 +119,6 @@ namespace UnityEngine
                     break;
             }
         }
-
-        /// <summary>Adds a force given by its parts.</summary>
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
 
         /// <summary>
         /// Pushes the body away from the explosion's position (lowered by upwardsModifier), with the force
@@ -204,9 +143,6 @@ namespace UnityEngine
             var scale = explosionRadius > 0f ? 1f - distance / explosionRadius : 1f;
             AddForce(direction * (explosionForce * scale), mode);
         }
-
-        /// <summary>Moves the body to the position (as a kinematic body's move).</summary>
-        public void MovePosition(Vector3 position) => transform.position = position;
 
         /// <summary>The solid colliders that move with this body: its object's and its children's that have no nearer body.</summary>
         private List<Collider> OwnColliders()
@@ -236,7 +172,6 @@ namespace UnityEngine
         {
             if (bodyIsKinematic || deltaTime <= 0f || gameObject.IsAsset) return;
             if (bodyUseGravity) bodyVelocity += Physics.gravity * deltaTime;
-            bodyVelocity *= Math.Max(0f, 1f - bodyDrag * deltaTime);
             bodyAngularVelocity *= Math.Max(0f, 1f - bodyAngularDrag * deltaTime);
             if ((bodyConstraints & RigidbodyConstraints.FreezePositionX) != 0) bodyVelocity.x = 0f;
             if ((bodyConstraints & RigidbodyConstraints.FreezePositionY) != 0) bodyVelocity.y = 0f;

@@ -38,59 +38,10 @@ namespace UnityEngine
 
         public void Expand(float amount) => boundsExtents += Vector3.one * (amount * 0.5f);
 
-        public bool Contains(Vector3 p) =>
-            p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
-
         public bool Intersects(Bounds b) =>
             min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
 
         public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
-
-        public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
-
-        /// <summary>Whether the ray meets the box, and at what distance along it.</summary>
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            var tMin = float.NegativeInfinity;
-            var tMax = float.PositiveInfinity;
-            for (var i = 0; i < 3; i++)
-            {
-                var o = ray.origin[i];
-                var d = ray.direction[i];
-                var lo = min[i];
-                var hi = max[i];
-                if (Math.Abs(d) < 1e-8f)
-                {
-                    if (o < lo || o > hi)
-                    {
-                        distance = 0;
-                        return false;
-                    }
-                    continue;
-                }
-                var t1 = (lo - o) / d;
-                var t2 = (hi - o) / d;
-                if (t1 > t2) (t1, t2) = (t2, t1);
-                tMin = Math.Max(tMin, t1);
-                tMax = Math.Min(tMax, t2);
-                if (tMin > tMax)
-                {
-                    distance = 0;
-                    return false;
-                }
-            }
-            if (tMax < 0)
-            {
-                distance = 0;
-                return false;
-            }
-            distance = tMin < 0 ? 0 : tMin;
-            return true;
-        }
-
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-
-        public override string ToString() => $"Center: {center}, Extents: {extents}";
     }
 
     /// <summary>A half-line from an origin in a direction.</summary>
@@ -107,10 +58,6 @@ namespace UnityEngine
 
         public Vector3 origin { get => rayOrigin; set => rayOrigin = value; }
         public Vector3 direction { get => rayDirection; set => rayDirection = value.normalized; }
-
-        public Vector3 GetPoint(float distance) => rayOrigin + rayDirection * distance;
-
-        public override string ToString() => $"Origin: {origin}, Dir: {direction}";
     }
 
     /// <summary>A 2D rectangle from its lower-left corner.</summary>
@@ -130,26 +77,13 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
-        {
-        }
-
-        public Vector2 position => new Vector2(x, y);
         public Vector2 size => new Vector2(width, height);
-        public Vector2 center => new Vector2(x + width / 2, y + height / 2);
         public Vector2 min => new Vector2(xMin, yMin);
-        public Vector2 max => new Vector2(xMax, yMax);
         public float xMin => Math.Min(x, x + width);
         public float xMax => Math.Max(x, x + width);
         public float yMin => Math.Min(y, y + height);
         public float yMax => Math.Max(y, y + height);
 
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-
-        public bool Contains(Vector3 p) => Contains(new Vector2(p.x, p.y));
-
-        public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
-
-        public override string ToString() => $"(x:{x:F0}, y:{y:F0}, width:{width:F0}, height:{height:F0})";
     }
 }

@@ -13,14 +13,7 @@ namespace TMPro
     public enum TextAlignmentOptions
     {
         TopLeft = 257,
-        Top = 258,
-        TopRight = 260,
-        Left = 513,
-        Center = 514,
-        Right = 516,
-        BottomLeft = 1025,
-        Bottom = 1026,
-        BottomRight = 1028
+        Center = 514
     }
 
     /// <summary>Styles of the text.</summary>
@@ -28,16 +21,7 @@ namespace TMPro
     public enum FontStyles
     {
         Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        Underline = 4,
-        LowerCase = 8,
-        UpperCase = 16,
-        SmallCaps = 32,
-        Strikethrough = 64,
-        Superscript = 128,
-        Subscript = 256,
-        Highlight = 512
+        Bold = 1
     }
 
     /// <summary>Base of TextMesh Pro's texts.</summary>

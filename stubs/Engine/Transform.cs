@@ -7,8 +7,7 @@ namespace UnityEngine
     /// <summary>Where a rotation is applied.</summary>
     public enum Space
     {
-        World,
-        Self
+        Self = 1
     }
 
     /// <summary>Position, rotation and scale of a GameObject, relative to its parent.</summary>
@@ -103,16 +102,12 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => children[index];
 
-        public int GetSiblingIndex() => parentInternal == null ? 0 : parentInternal.children.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (parentInternal == null) return;
             parentInternal.children.Remove(this);
             parentInternal.children.Insert(Mathf.Clamp(index, 0, parentInternal.children.Count), this);
         }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
 
@@ -152,19 +147,11 @@ namespace UnityEngine
             localRotation = rot;
         }
 
-        public void GetPositionAndRotation(out Vector3 pos, out Quaternion rot)
-        {
-            pos = position;
-            rot = rotation;
-        }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             var local = localPos + localRot * Vector3.Scale(localScl, p);
             return parentInternal == null ? local : parentInternal.TransformPoint(local);
         }
-
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -172,23 +159,6 @@ namespace UnityEngine
             var v = Quaternion.Inverse(localRot) * (inParent - localPos);
             return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));
         }
-
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-
-        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
-
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
 
         public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
 
@@ -209,31 +179,6 @@ namespace UnityEngine
                 rotation = q * rotation;
             }
         }
-
-        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            if (relativeTo == Space.Self)
-            {
-                localRotation = localRot * Quaternion.AngleAxis(angle, axis);
-            }
-            else
-            {
-                rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-            }
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
 
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 
@@ -267,11 +212,6 @@ namespace UnityEngine
                 if (t == other) return true;
             }
             return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (var c in children.ToArray()) c.SetParent(null, true);
         }
 
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();

@@ -196,18 +196,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The lower-left corner's offset from the lower-left anchor; setting it moves that corner only.</summary>
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - Mul(sizeDelta, pivot);
-            set
-            {
-                var offset = value - offsetMin;
-                sizeDelta -= offset;
-                anchoredPosition += Mul(offset, Vector2.one - pivot);
-            }
-        }
-
         /// <summary>The upper-right corner's offset from the upper-right anchor; setting it moves that corner only.</summary>
         public Vector2 offsetMax
         {
@@ -284,9 +272,6 @@ namespace UnityEngine
     /// <summary>Screen points against UI rectangles.</summary>
     public static class RectTransformUtility
     {
-        /// <summary>Whether the screen point falls in the rectangle.</summary>
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
-
         /// <summary>Whether the screen point falls in the rectangle; pixels are world units here, whatever the camera.</summary>
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
@@ -343,20 +328,6 @@ namespace UnityEngine.UI
 
         /// <summary>Its transform, a RectTransform.</summary>
         public RectTransform rectTransform => transform as RectTransform;
-
-        /// <summary>The nearest canvas above it (or on its object).</summary>
-        public Canvas canvas
-        {
-            get
-            {
-                for (var t = transform; t != null; t = t.parent)
-                {
-                    var c = t.GetComponent<Canvas>();
-                    if (c != null) return c;
-                }
-                return null;
-            }
-        }
 
         /// <summary>Host: its rectangle on the screen, in pixels.</summary>
         public Rect screenRect
@@ -433,8 +404,6 @@ namespace UnityEngine.UI
     /// <summary>A graphic that a mask could clip; no masks here.</summary>
     public abstract class MaskableGraphic : Graphic
     {
-        /// <summary>Whether a mask clips it.</summary>
-        public bool maskable = true;
     }
 
     /// <summary>Shows a sprite (or a plain rectangle of its colour when it has none).</summary>
@@ -453,13 +422,6 @@ namespace UnityEngine.UI
             set => spriteValue = value;
         }
 
-        /// <summary>The part shown of a filled image, 0..1.</summary>
-        public float fillAmount
-        {
-            get => fillAmountValue;
-            set => fillAmountValue = Mathf.Clamp01(value);
-        }
-
         /// <inheritdoc />
         public override string Describe()
         {
@@ -474,21 +436,11 @@ namespace UnityEngine.UI
         [SerializeField]
         private string textValue = "";
 
-        [SerializeField]
-        private int fontSizeValue = 14;
-
         /// <summary>The text shown.</summary>
         public virtual string text
         {
             get => textValue;
             set => textValue = value ?? "";
-        }
-
-        /// <summary>The font size in points.</summary>
-        public int fontSize
-        {
-            get => fontSizeValue;
-            set => fontSizeValue = value;
         }
 
         /// <inheritdoc />
@@ -501,42 +453,28 @@ namespace UnityEngine.UI
         [SerializeField]
         private bool interactableValue = true;
 
-        [NonSerialized]
-        private bool pointerInside;
-
-        [NonSerialized]
-        private bool pointerDown;
-
-        /// <summary>Whether it responds to the pointer (true by default).</summary>
-        public bool interactable
-        {
-            get => interactableValue;
-            set => interactableValue = value;
-        }
-
         /// <summary>Interactable, with nothing above it turning interaction off.</summary>
         public virtual bool IsInteractable() => interactableValue;
 
-        /// <summary>Whether the left button was pressed on it and the pointer is still over it.</summary>
-        protected bool IsPressed() => IsActive() && IsInteractable() && pointerDown && pointerInside;
-
-        /// <summary>The left button went down on it.</summary>
+        /// <summary>The button went down on it: taken here, so it goes no further up the parents.</summary>
         public virtual void OnPointerDown(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left) pointerDown = true;
         }
 
-        /// <summary>The left button went up after a press on it.</summary>
+        /// <summary>The button went up after a press on it.</summary>
         public virtual void OnPointerUp(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left) pointerDown = false;
         }
 
         /// <summary>The pointer came over it.</summary>
-        public virtual void OnPointerEnter(PointerEventData eventData) => pointerInside = true;
+        public virtual void OnPointerEnter(PointerEventData eventData)
+        {
+        }
 
         /// <summary>The pointer left it.</summary>
-        public virtual void OnPointerExit(PointerEventData eventData) => pointerInside = false;
+        public virtual void OnPointerExit(PointerEventData eventData)
+        {
+        }
     }
 
     /// <summary>A button: a left click on it (through the event system) invokes onClick.</summary>
@@ -571,17 +509,7 @@ namespace UnityEngine.UI
     public class LayoutElement : UIBehaviour
     {
         [SerializeField]
-        private float preferredWidthValue = -1f;
-
-        [SerializeField]
         private float preferredHeightValue = -1f;
-
-        /// <summary>The preferred width, or -1 for none.</summary>
-        public float preferredWidth
-        {
-            get => preferredWidthValue;
-            set => preferredWidthValue = value;
-        }
 
         /// <summary>The preferred height, or -1 for none.</summary>
         public float preferredHeight

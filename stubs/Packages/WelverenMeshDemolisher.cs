@@ -11,30 +11,9 @@ namespace Welveren.MeshDemolisher
     /// </summary>
     public struct Point3D
     {
-        /// <summary>
-        /// The x coordinate.
-        /// </summary>
         public double x;
-
-        /// <summary>
-        /// The y coordinate.
-        /// </summary>
         public double y;
-
-        /// <summary>
-        /// The z coordinate.
-        /// </summary>
         public double z;
-
-        /// <summary>
-        /// Makes the point (x, y, z).
-        /// </summary>
-        public Point3D(double x, double y, double z)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-        }
     }
 
     /// <summary>
