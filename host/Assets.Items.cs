@@ -37,7 +37,7 @@ namespace Host
         public static readonly PickupInfo TapeInfo = Make.PickupInfo("Кассета", PickupType.Tape, cassette: TapeCassette);
 
         /// <summary>The crafted torch: the prefab that the recipe's result copies.</summary>
-        public static readonly PickupComponent TorchPrefab = MakeTorchPrefab();
+        public static readonly PickupComponent TorchPrefab = Level.PrefabAsset(() => Level.Pickup("Torch", TorchInfo, new Vector3(0f, -100f, 0f)));
 
         /// <summary>The recipes, loaded through ScriptableSingleton: rag with stick makes the torch.</summary>
         public static readonly CraftRecipes Recipes = MakeRecipes();
@@ -55,20 +55,6 @@ namespace Host
             Level.Set(cassette, "recordingClip", TapeRecording);
             Level.Set(cassette, "subtitleText", TapeSubtitle);
             return cassette;
-        }
-
-        private static PickupComponent MakeTorchPrefab()
-        {
-            // Made as an asset is loaded: its components get no messages, its copies do.
-            Engine.BeginBuild();
-            try
-            {
-                return Level.Prefab(Level.Pickup("Torch", TorchInfo, new Vector3(0f, -100f, 0f)));
-            }
-            finally
-            {
-                Engine.EndBuild();
-            }
         }
 
         private static CraftRecipes MakeRecipes()

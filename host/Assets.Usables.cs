@@ -63,24 +63,10 @@ namespace Host
         public static readonly Sprite EffectBarFillSprite = Art.Sprite("EffectBarFill");
 
         /// <summary>The prefab of an effect's bar, that EffectUIContainer copies for each effect.</summary>
-        public static readonly EffectProgressBar EffectBarPrefab = AsPrefab(Level.EffectBar);
+        public static readonly EffectProgressBar EffectBarPrefab = Level.PrefabAsset(Level.EffectBar);
 
         /// <summary>The prefab of what lies inside the tank: the valve, a pickup.</summary>
-        public static readonly PickupComponent ValvePrefab = AsPrefab(() => Level.Pickup("Valve", Valve, new Vector3(0f, -100f, 0f)));
-
-        /// <summary>Made as an asset is loaded: its components get no messages, its copies do.</summary>
-        private static T AsPrefab<T>(System.Func<T> build) where T : Component
-        {
-            Engine.BeginBuild();
-            try
-            {
-                return Level.Prefab(build());
-            }
-            finally
-            {
-                Engine.EndBuild();
-            }
-        }
+        public static readonly PickupComponent ValvePrefab = Level.PrefabAsset(() => Level.Pickup("Valve", Valve, new Vector3(0f, -100f, 0f)));
 
         private static AnimationClip Swing(string name, float length, float hitTime)
         {

@@ -237,6 +237,20 @@ namespace Host
             return root;
         }
 
+        /// <summary>A prefab made as an asset is loaded, outside any scene build: its components get no messages, its copies do.</summary>
+        public static T PrefabAsset<T>(Func<T> build) where T : Component
+        {
+            Engine.BeginBuild();
+            try
+            {
+                return Prefab(build());
+            }
+            finally
+            {
+                Engine.EndBuild();
+            }
+        }
+
         /// <summary>An empty object under the parent at the local position.</summary>
         public static GameObject Child(string name, Transform parent, Vector3 localPosition)
         {

@@ -54,19 +54,50 @@ namespace UnityEngine
         /// <summary>Whether there is a shape (a mesh collider needs a mesh).</summary>
         internal virtual bool HasShape => false;
 
+        /// <summary>
+        /// A round shape as a segment swept by a radius, in world space (a sphere when both ends
+        /// meet); false for a shape that is not round.
+        /// </summary>
+        internal virtual bool Segment(out Vector3 a, out Vector3 b, out float r)
+        {
+            a = b = Vector3.zero;
+            r = 0f;
+            return false;
+        }
+
+        /// <summary>A box shape: its world centre, rotation and half size; false for a shape that is not a box.</summary>
+        internal virtual bool BoxShape(out Vector3 center, out Quaternion rotation, out Vector3 half)
+        {
+            center = half = Vector3.zero;
+            rotation = Quaternion.identity;
+            return false;
+        }
+
         /// <summary>The world-space box around the shape.</summary>
-        internal virtual Bounds ComputeBounds() => new Bounds(gameObject != null ? transform.position : Vector3.zero, Vector3.zero);
+        internal Bounds ComputeBounds()
+        {
+            if (Segment(out var a, out var b, out var r)) return CapsuleBounds(a, b, r);
+            if (BoxShape(out var c, out var q, out var h)) return BoxBounds(c, q, h);
+            return new Bounds(gameObject != null ? transform.position : Vector3.zero, Vector3.zero);
+        }
 
         /// <summary>A ray (unit direction) against the shape grown by the margin; false when it starts inside.</summary>
-        internal virtual bool CastShape(Vector3 origin, Vector3 dir, float grow, out float distance, out Vector3 normal)
+        internal bool CastShape(Vector3 origin, Vector3 dir, float grow, out float distance, out Vector3 normal)
         {
+            if (Segment(out var a, out var b, out var r)) return ShapeCasts.Capsule(origin, dir, a, b, r + grow, out distance, out normal);
+            if (BoxShape(out var c, out var q, out var h)) return ShapeCasts.Box(origin, dir, c, q, h, grow, out distance, out normal);
             distance = 0f;
             normal = Vector3.zero;
             return false;
         }
 
-        /// <summary>The shape's point nearest to the position.</summary>
-        internal virtual Vector3 ClosestPointOnShape(Vector3 position) => ComputeBounds().ClosestPoint(position);
+        /// <summary>The shape's point nearest to the position; the position itself when there is no shape.</summary>
+        internal Vector3 ClosestPointOnShape(Vector3 position)
+        {
+            if (Segment(out var a, out var b, out var r)) return CapsuleClosest(position, a, b, r);
+            if (BoxShape(out var c, out var q, out var h)) return BoxClosest(position, c, q, h);
+            return position;
+        }
 
         /// <summary>The mesh of the object's MeshFilter, if any.</summary>
         internal Mesh FilterMesh()
@@ -152,22 +183,10 @@ namespace UnityEngine
 
         internal override bool HasShape => true;
 
-        internal override Bounds ComputeBounds()
+        internal override bool BoxShape(out Vector3 center, out Quaternion rotation, out Vector3 half)
         {
-            WorldBox(transform, boxCenter, boxSize, out var c, out var r, out var h);
-            return BoxBounds(c, r, h);
-        }
-
-        internal override bool CastShape(Vector3 origin, Vector3 dir, float grow, out float distance, out Vector3 normal)
-        {
-            WorldBox(transform, boxCenter, boxSize, out var c, out var r, out var h);
-            return ShapeCasts.Box(origin, dir, c, r, h, grow, out distance, out normal);
-        }
-
-        internal override Vector3 ClosestPointOnShape(Vector3 position)
-        {
-            WorldBox(transform, boxCenter, boxSize, out var c, out var r, out var h);
-            return BoxClosest(position, c, r, h);
+            WorldBox(transform, boxCenter, boxSize, out center, out rotation, out half);
+            return true;
         }
     }
 
@@ -199,29 +218,12 @@ namespace UnityEngine
 
         internal override bool HasShape => true;
 
-        private void World(out Vector3 c, out float r)
+        internal override bool Segment(out Vector3 a, out Vector3 b, out float r)
         {
-            c = transform.TransformPoint(sphereCenter);
+            a = b = transform.TransformPoint(sphereCenter);
             var s = transform.lossyScale;
             r = Math.Abs(sphereRadius) * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-        }
-
-        internal override Bounds ComputeBounds()
-        {
-            World(out var c, out var r);
-            return new Bounds(c, Vector3.one * (2f * r));
-        }
-
-        internal override bool CastShape(Vector3 origin, Vector3 dir, float grow, out float distance, out Vector3 normal)
-        {
-            World(out var c, out var r);
-            return ShapeCasts.Sphere(origin, dir, c, r + grow, out distance, out normal);
-        }
-
-        internal override Vector3 ClosestPointOnShape(Vector3 position)
-        {
-            World(out var c, out var r);
-            return CapsuleClosest(position, c, c, r);
+            return true;
         }
     }
 
@@ -269,7 +271,7 @@ namespace UnityEngine
 
         internal override bool HasShape => true;
 
-        private void World(out Vector3 a, out Vector3 b, out float r)
+        internal override bool Segment(out Vector3 a, out Vector3 b, out float r)
         {
             var c = transform.TransformPoint(capsuleCenter);
             var s = transform.lossyScale;
@@ -286,24 +288,7 @@ namespace UnityEngine
             var axis = transform.rotation * local;
             a = c - axis * half;
             b = c + axis * half;
-        }
-
-        internal override Bounds ComputeBounds()
-        {
-            World(out var a, out var b, out var r);
-            return CapsuleBounds(a, b, r);
-        }
-
-        internal override bool CastShape(Vector3 origin, Vector3 dir, float grow, out float distance, out Vector3 normal)
-        {
-            World(out var a, out var b, out var r);
-            return ShapeCasts.Capsule(origin, dir, a, b, r + grow, out distance, out normal);
-        }
-
-        internal override Vector3 ClosestPointOnShape(Vector3 position)
-        {
-            World(out var a, out var b, out var r);
-            return CapsuleClosest(position, a, b, r);
+            return true;
         }
     }
 
@@ -338,33 +323,12 @@ namespace UnityEngine
 
         internal override bool HasShape => colliderMesh != null;
 
-        private void World(out Vector3 c, out Quaternion r, out Vector3 h)
+        internal override bool BoxShape(out Vector3 center, out Quaternion rotation, out Vector3 half)
         {
+            if (colliderMesh == null) return base.BoxShape(out center, out rotation, out half);
             var local = colliderMesh.bounds;
-            WorldBox(transform, local.center, local.size, out c, out r, out h);
-        }
-
-        internal override Bounds ComputeBounds()
-        {
-            if (colliderMesh == null) return base.ComputeBounds();
-            World(out var c, out var r, out var h);
-            return BoxBounds(c, r, h);
-        }
-
-        internal override bool CastShape(Vector3 origin, Vector3 dir, float grow, out float distance, out Vector3 normal)
-        {
-            distance = 0f;
-            normal = Vector3.zero;
-            if (colliderMesh == null) return false;
-            World(out var c, out var r, out var h);
-            return ShapeCasts.Box(origin, dir, c, r, h, grow, out distance, out normal);
-        }
-
-        internal override Vector3 ClosestPointOnShape(Vector3 position)
-        {
-            if (colliderMesh == null) return position;
-            World(out var c, out var r, out var h);
-            return BoxClosest(position, c, r, h);
+            WorldBox(transform, local.center, local.size, out center, out rotation, out half);
+            return true;
         }
     }
 
@@ -428,31 +392,14 @@ namespace UnityEngine
 
         internal override bool HasShape => true;
 
-        private void World(out Vector3 a, out Vector3 b, out float r)
+        internal override bool Segment(out Vector3 a, out Vector3 b, out float r)
         {
             var c = transform.position + controllerCenter;
             r = Math.Abs(controllerRadius);
             var half = Math.Max(0f, Math.Abs(controllerHeight) * 0.5f - r);
             a = c - Vector3.up * half;
             b = c + Vector3.up * half;
-        }
-
-        internal override Bounds ComputeBounds()
-        {
-            World(out var a, out var b, out var r);
-            return CapsuleBounds(a, b, r);
-        }
-
-        internal override bool CastShape(Vector3 origin, Vector3 dir, float grow, out float distance, out Vector3 normal)
-        {
-            World(out var a, out var b, out var r);
-            return ShapeCasts.Capsule(origin, dir, a, b, r + grow, out distance, out normal);
-        }
-
-        internal override Vector3 ClosestPointOnShape(Vector3 position)
-        {
-            World(out var a, out var b, out var r);
-            return CapsuleClosest(position, a, b, r);
+            return true;
         }
     }
 

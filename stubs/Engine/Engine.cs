@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<Object> assets = new List<Object>();
-        private static readonly HashSet<GameObject> keptOnLoad = new HashSet<GameObject>();
         private static readonly List<Object> pendingDestroys = new List<Object>();
         private static readonly List<(Object target, float time)> delayedDestroys = new List<(Object, float)>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -55,7 +54,7 @@ namespace UnityEngine
                 pendingScene = name;
                 return;
             }
-            foreach (var go in objects.Where(g => !g.destroyed && g.transform.parentInternal == null && !keptOnLoad.Contains(g) && !g.isPrefabAsset).ToList())
+            foreach (var go in objects.Where(g => !g.destroyed && g.transform.parentInternal == null && !g.isPrefabAsset).ToList())
             {
                 DestroyNow(go);
             }

@@ -463,18 +463,6 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>A ray (unit direction) against a sphere; false when the origin is inside or the sphere is behind.</summary>
-        internal static bool Sphere(Vector3 origin, Vector3 dir, Vector3 center, float radius, out float distance, out Vector3 normal)
-        {
-            distance = 0f;
-            normal = Vector3.zero;
-            if (!SphereRoots(origin, dir, center, radius, out var t1, out var t2)) return false;
-            if (t1 < -Tiny || t2 <= Tiny) return false;
-            distance = Math.Max(0f, t1);
-            normal = (origin + dir * distance - center).normalized;
-            return true;
-        }
-
         private static bool SphereRoots(Vector3 origin, Vector3 dir, Vector3 center, float radius, out float t1, out float t2)
         {
             var m = origin - center;
