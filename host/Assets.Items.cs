@@ -31,7 +31,7 @@ namespace Host
         public const string TapeSubtitle = "Не оставайся в коридоре после отбоя.";
 
         /// <summary>The cassette of the tape in front of the start.</summary>
-        public static readonly CassetteInfo TapeCassette = MakeTapeCassette();
+        public static readonly CassetteInfo TapeCassette = MakeCassette("TapeCassette", TapeRecording, TapeSubtitle);
 
         /// <summary>The tape in front of the start.</summary>
         public static readonly PickupInfo TapeInfo = Make.PickupInfo("Кассета", PickupType.Tape, cassette: TapeCassette);
@@ -47,15 +47,6 @@ namespace Host
 
         /// <summary>What the trigger volume plays.</summary>
         public static readonly AudioClip ContextVolumeClip = Art.Clip("Whisper", 2f);
-
-        private static CassetteInfo MakeTapeCassette()
-        {
-            var cassette = ScriptableObject.CreateInstance<CassetteInfo>();
-            cassette.name = "TapeCassette";
-            Level.Set(cassette, "recordingClip", TapeRecording);
-            Level.Set(cassette, "subtitleText", TapeSubtitle);
-            return cassette;
-        }
 
         private static CraftRecipes MakeRecipes()
         {

@@ -71,6 +71,9 @@ namespace Host
 
             s.CreatureHearing = creature.AddComponent<AIHearing>();
             Set(s.CreatureHearing, "maxHearingDistance", CreatureHearingDistance);
+            // Ascending, as its tooltip asks: the level needed rises with distance, and footsteps
+            // (level 5) are heard anywhere within the hearing distance.
+            Set(s.CreatureHearing, "hearingCurve", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(CreatureHearingDistance, 5f)));
             creature.AddComponent<VisionarySoundDetectionController>();
             creature.AddComponent<VisionaryAlertController>();
 

@@ -5,8 +5,8 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>
-    /// The items' part of the level: the player's inventory and its drag and drop, the dialog
-    /// window in the player's UI, the example of its use, the items on the floor in front of the
+    /// The items' part of the level: the player's inventory and its drag and drop, the modal
+    /// dialog window, the example of its use, the items on the floor in front of the
     /// start and the trigger volume behind it.
     /// </summary>
     public static partial class Level
@@ -64,15 +64,18 @@ namespace Host
         private static void BuildDialogWindow()
         {
             var s = Current;
-            var canvasObject = Child("DialogCanvas", s.Player.transform, Vector3.zero);
+            // A modal window: a root canvas whose full-screen raycast image holds the panel and
+            // takes every click beneath it while shown.
+            var canvasObject = new GameObject("DialogCanvas");
             canvasObject.AddComponent<Canvas>().sortingOrder = 10;
 
-            var panel = UIImage("DialogWindow", canvasObject.transform, Vector3.zero, new Vector2(700f, 300f), Art.Sprite("DialogPanel"));
+            var blocker = UIImage("DialogWindow", canvasObject.transform, Vector3.zero, new Vector2(1920f, 1080f), Art.Sprite("DialogBlocker"));
+            var panel = UIImage("DialogPanel", blocker.transform, Vector3.zero, new Vector2(700f, 300f), Art.Sprite("DialogPanel"));
             s.DialogText = LegacyText("DialogText", panel.transform, new Vector3(0f, 50f, 0f), new Vector2(650f, 150f), "");
             s.DialogOk = TextButton("OkButton", panel.transform, new Vector3(-150f, -90f, 0f), "OK");
             s.DialogCancel = TextButton("CancelButton", panel.transform, new Vector3(150f, -90f, 0f), "Отмена");
 
-            s.Dialog = panel.gameObject.AddComponent<DialogWindow>();
+            s.Dialog = blocker.gameObject.AddComponent<DialogWindow>();
             Set(s.Dialog, "messageText", s.DialogText);
             Set(s.Dialog, "okButton", s.DialogOk);
             Set(s.Dialog, "cancelButton", s.DialogCancel);

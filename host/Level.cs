@@ -60,6 +60,7 @@ namespace Host
 
         private static void BuildWorld()
         {
+            DeclareAgentTypes();
             Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(60f, 1f, 60f));
             // The floor is walkable except its corner beyond x -9, z -9, where the rat's own bounded
             // area lies (Level.Rat.cs): all of z -9..30, and x -9..30 of z -30..-9.
@@ -68,6 +69,16 @@ namespace Host
             // A ceiling 1.4 above the floor: a crouched player (1.1) fits under it, a standing one
             // (2.0) does not, and the stand-up check (up to 1.55) meets it.
             Box("LowCeiling", LowCeilingSpot + new Vector3(0f, 1.4f + 0.25f, 0f), new Vector3(2f, 0.5f, 2f));
+        }
+
+        /// <summary>
+        /// Declares the navigation agent types with their ids and sizes, as the project's settings
+        /// do: Humanoid for the creature and the rat, New Agent for the cover's walkable area.
+        /// </summary>
+        private static void DeclareAgentTypes()
+        {
+            UnityEngine.AI.NavMesh.DefineAgentType("Humanoid", new UnityEngine.AI.NavMeshBuildSettings { agentTypeID = 0, agentRadius = 0.5f, agentHeight = 2f, agentSlope = 45f, agentClimb = 0.75f });
+            UnityEngine.AI.NavMesh.DefineAgentType("New Agent", new UnityEngine.AI.NavMeshBuildSettings { agentTypeID = -1372625422, agentRadius = 0.5f, agentHeight = 2f, agentSlope = 45f, agentClimb = 0.75f });
         }
 
         private static void BuildPlayer()
@@ -102,6 +113,8 @@ namespace Host
             s.Camera = cameraObject.AddComponent<Camera>();
             s.PlayerController.cameraTransform = cameraObject.transform;
             s.SitDown.headTransform = cameraGroup.transform;
+            // Crouched, the head drops with the capsule (1.1 high) so the camera stays inside it.
+            s.SitDown.headCrawlingY = 0.256f;
 
             // The interaction sphere and the controllers beside it.
             var interaction = Child("Interaction", cameraObject.transform, Vector3.zero);

@@ -5,7 +5,8 @@ using UnityEngine;
 
 namespace Host
 {
-    /// <summary>Prints what the screen shows, for the `screen` command.</summary>
+    /// <summary>Prints what the screen shows, for the `screen` command: the player, the UI, 3D texts,
+    /// lights, outlines and animated objects.</summary>
     public static class ScreenPrinter
     {
         public static void Print(TextWriter output)
@@ -24,6 +25,15 @@ namespace Host
             foreach (var text in TMPro.TextMeshPro.AllVisible)
             {
                 output.WriteLine(text.Describe());
+            }
+            foreach (var light in Object.FindObjectsOfType<Light>(true).Where(l => l.gameObject.activeInHierarchy))
+            {
+                output.WriteLine(string.Format(CultureInfo.InvariantCulture, "light \"{0}\" enabled {1} intensity {2:F2}", light.gameObject.name, light.enabled, light.intensity));
+            }
+            // The outlines on the scene's objects, then those that the outline settings asset draws.
+            foreach (var outline in Object.FindObjectsOfType<Outline>(true).Where(o => o.gameObject.activeInHierarchy).Concat(Assets.OutlineSettings.outlines))
+            {
+                output.WriteLine($"outline \"{outline.gameObject.name}\" enabled {outline.enabled} color {outline.color}");
             }
             foreach (var animator in Object.FindObjectsOfType<Animator>())
             {

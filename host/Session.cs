@@ -25,12 +25,24 @@ namespace Host
             Engine.LoadScene(Level.SceneName);
         }
 
-        /// <summary>Runs one typed command; false at quit.</summary>
+        /// <summary>Runs one typed line of commands; false at quit.</summary>
         public bool Execute(string line)
         {
             var text = line.Trim();
             if (text.Length == 0 || text.StartsWith("#"))
             {
+                return true;
+            }
+            if (text.Contains(';'))
+            {
+                // Several commands on one line, separated by ';', run in turn.
+                foreach (var part in text.Split(';'))
+                {
+                    if (!Execute(part))
+                    {
+                        return false;
+                    }
+                }
                 return true;
             }
             var space = text.IndexOf(' ');

@@ -30,8 +30,7 @@ public class TvCassetteInventoryHandler : MonoBehaviour
 
         // The slot and the inventory hand are cleared before the TV accepts the tape. If the
         // insert is then refused, the returned item is no longer in the inventory.
-        activeSlot.slot.SetSlotItem(null);
-        inventory.ClearPickupFromHand(handItem);
+        inventory.PickObject(null, activeSlot.slot);
 
         return (handItem, cassetteInfo);
     }

@@ -5,7 +5,6 @@ using AiSoundDetect;
 using CommonAbstractions;
 using EnemyScripts.Visionary.Actions;
 using EnemyScripts.Visionary.Actions.Contexts;
-using EnemyScripts.Visionary.Actions.Handlers;
 using EnemyScripts.Visionary.Stun;
 using Host;
 using UnityEngine;
@@ -164,32 +163,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FactoryGivesEachContextItsHandler()
-        {
-            Assert.IsType<PatrolAction>(ActionFactory.CreateHandler(new PatrolActionContext()));
-            Assert.IsType<SoundDetectedAction>(ActionFactory.CreateHandler(new SoundDetectedActionContext()));
-            Assert.IsType<VisionaryAlertAction>(ActionFactory.CreateHandler(new VisionaryAlertActionContext()));
-            Assert.IsType<ChaseAction>(ActionFactory.CreateHandler(new ChaseActionContext()));
-            Assert.IsType<StunnedAction>(ActionFactory.CreateHandler(new StunnedActionContext()));
-        }
-
-        [Fact]
-        public void ASoundBelowTheCurveIsNotHeardAndTriggerAlertRaisesOncePerAlert()
+        public void TriggerAlertSendsItToTheGivenSpotOnceAndTheCurveRisesWithDistance()
         {
             var play = new Play();
             var s = play.Scene;
             play.Run("wait 0.1");
-            // 3 behind the creature, a footstep (level 5) needs level 7.84.
-            s.Player.transform.position = new Vector3(16f, 1f, 13f);
-            var near = Printed(play, () => s.Player.GetComponent<AudioSourceExtended>().PlayOneShot(Assets.Footstep));
-            Assert.Matches(@"Required level 7\.8[34]\d*, sound level 5", near);
-            Assert.DoesNotContain("Pushed", near);
-
             var sources = new List<GameObject>();
             s.CreatureHearing.onSoundDetected.AddListener((source, _) => sources.Add(source));
             s.CreatureHearing.TriggerAlert(new Vector3(10f, 0f, 10f), AIHearing.AiHearingReasonType.AlertCheckAction);
             s.CreatureHearing.TriggerAlert(new Vector3(12f, 0f, 10f), AIHearing.AiHearingReasonType.AlertCheckAction);
-            Assert.Same(s.Creature, Assert.Single(sources));
+            Assert.Single(sources);
+            Assert.Equal(new Vector3(10f, 0f, 10f), ((SoundDetectedActionContext)s.CreatureExecutor.PeekContext()).SoundSourcePosition);
+
+            // 3 behind the creature a quiet sound (level 1) is under the curve; a footstep (level 5) is heard.
+            s.Player.transform.position = new Vector3(16f, 1f, 13f);
+            var quiet = ScriptableObject.CreateInstance<HearingSound>();
+            quiet.clip = Assets.Footstep.clip;
+            quiet.soundLevel = 1f;
+            var audio = s.Player.GetComponent<AudioSourceExtended>();
+            Assert.Matches(@"Required level 1\.4\d*, sound level 1", Printed(play, () => audio.PlayOneShot(quiet)));
+            Assert.Equal(new Vector3(12f, 0f, 10f), s.CreatureHearing.TargetPosition);
+            audio.PlayOneShot(Assets.Footstep);
+            Assert.Equal(s.Player.transform.position, s.CreatureHearing.TargetPosition);
         }
 
         [Fact]

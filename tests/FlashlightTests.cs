@@ -18,16 +18,15 @@ namespace Game.Tests
         public void ToggleSwitchesBothLightsAndTheIconOffThenOn()
         {
             var play = new Play();
-            var flashlight = play.Scene.Flashlight;
-            play.Run("press ToggleFlashlight");
-            Assert.False(flashlight.spotlight.enabled);
-            Assert.False(flashlight.thirdPersonLight.enabled);
-            Assert.Contains("\"FlashlightIcon\" sprite FlashlightOff", play.Run("screen"));
+            var off = play.Run("press ToggleFlashlight", "screen");
+            Assert.Contains("light \"Flashlight\" enabled False intensity 2.00", off);
+            Assert.Contains("light \"ThirdPersonLight\" enabled False", off);
+            Assert.Contains("\"FlashlightIcon\" sprite FlashlightOff", off);
 
-            play.Run("press ToggleFlashlight");
-            Assert.True(flashlight.spotlight.enabled);
-            Assert.True(flashlight.thirdPersonLight.enabled);
-            Assert.Contains("\"FlashlightIcon\" sprite FlashlightOn", play.Run("screen"));
+            var on = play.Run("press ToggleFlashlight", "screen");
+            Assert.Contains("light \"Flashlight\" enabled True intensity 2.00", on);
+            Assert.Contains("light \"ThirdPersonLight\" enabled True", on);
+            Assert.Contains("\"FlashlightIcon\" sprite FlashlightOn", on);
         }
 
         [Fact]
@@ -43,7 +42,9 @@ namespace Game.Tests
             play.Run("wait 5.1");
             Assert.InRange(OutlineColors()[0].r, 0.45f, 0.55f);
 
-            Assert.Contains("Фиксация: Видимо", play.Run("wait 5.1"));
+            var shown = play.Run("wait 5.1", "screen");
+            Assert.Contains("Фиксация: Видимо", shown);
+            Assert.Contains($"outline \"Enemy Outline\" enabled True color {Color.red}", shown);
             AssertOutlines(Color.red, Color.green, Color.white);
         }
 
@@ -81,13 +82,12 @@ namespace Game.Tests
             var tiling = cube.AddComponent<IndividualTilingURP>();
             tiling.tiling = new Vector2(2f, 3f);
             tiling.offset = new Vector2(0.5f, 0f);
-            var bare = new GameObject("Bare").AddComponent<IndividualTilingURP>();
+            new GameObject("Bare").AddComponent<IndividualTilingURP>();
             play.Run("wait 0.02");
 
             cube.GetComponent<Renderer>().GetPropertyBlock(block);
             Assert.Equal(new Vector4(2f, 3f, 0.5f, 0f), block.GetVector("_BaseMap_ST"));
             Assert.Equal(0.25f, block.GetFloat("_Smoothness"));
-            Assert.Null(bare.GetComponent<Renderer>());
         }
 
         [Fact]

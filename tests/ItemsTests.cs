@@ -7,8 +7,8 @@ namespace Game.Tests
     /// <summary>Issue 3: items in view, picking up, the inventory screen, active slots and the dialog window.</summary>
     public class ItemsTests
     {
-        // Looking 45 degrees down brings the items into view.
-        private static readonly string[] LookDown = { "wait 0.1", "axis Mouse Y -22.5", "wait 0.02", "axis Mouse Y 0" };
+        // Looking 45 degrees down brings the items into view (one line of commands, as README gives it).
+        private static readonly string[] LookDown = { "wait 0.1; axis Mouse Y -22.5; wait 0.02; axis Mouse Y 0" };
 
         // Screen points: slots of the open inventory, the dialog's buttons, outside the inventory.
         private const string Slot00 = "mouse 840 700", Slot01 = "mouse 960 700", Slot02 = "mouse 1080 700";
@@ -156,7 +156,10 @@ namespace Game.Tests
             Assert.False(s.Dialog.gameObject.activeSelf);
             Assert.Same(s.Rag, In(play, 1));
 
-            play.Run("hold Open inventory", Slot01, "down left", Outside, "up left", Ok, "click left", "release Open inventory", "wait 2");
+            // Clicks on the dialog's body, or on a slot beside it, reach nothing beneath it.
+            play.Run("hold Open inventory", Slot01, "down left", Outside, "up left", "mouse 960 600", "click left", Slot01, "click left");
+            Assert.True(s.Dialog.gameObject.activeSelf);
+            play.Run(Ok, "click left", "release Open inventory", "wait 2");
             Assert.Null(In(play, 1));
             Assert.InRange(s.Rag.transform.position.y, 0.1f, 0.2f);
             Assert.Equal("Тряпка", s.Prompts.textMesh.text);

@@ -59,6 +59,7 @@ namespace Game.Tests
             play.Run("wait 1.6");
             Assert.Equal(CrawlingState.Crawling, play.Scene.SitDown.GetState());
             Assert.Equal(1.1f, capsule.height, 3);
+            Assert.InRange(play.Scene.Camera.transform.position.y, 0f, 1.1f);
             Assert.Contains("sprite Crouching", play.Run("screen"));
 
             play.Run("press Crouch", "wait 3");

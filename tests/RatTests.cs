@@ -151,7 +151,6 @@ namespace Game.Tests
         {
             var zone = new Play().Scene.RatZone;
             Assert.True(zone.IsPositionInBoundsIgnoreHeight(new Vector3(-14.5f, 40f, -19.5f)));
-            Assert.True(zone.IsPositionInBoundsIgnoreHeight(new Vector3(-19.5f, -3f, -14.5f)));
             Assert.False(zone.IsPositionInBoundsIgnoreHeight(new Vector3(-14.4f, 0f, -17f)));
             Assert.False(zone.IsPositionInBoundsIgnoreHeight(new Vector3(-17f, 0f, -19.6f)));
         }

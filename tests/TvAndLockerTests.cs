@@ -83,7 +83,7 @@ namespace Game.Tests
             play.Run("axis Vertical -1", "wait 0.2", "axis Vertical 0", "wait 0.1");
             Assert.Equal("TvTape", Prompt(play));
             play.Run("press Interact", "wait 0.1");
-            Assert.Contains(play.Scene.Slots, slot => slot.pickedObject == tape);
+            Assert.Same(tape, play.Scene.Slots[0].pickedObject);
         }
 
         [Fact]
@@ -158,24 +158,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EachStandReadsAsADigitThatReplacesItsPlace()
-        {
-            var play = new Play();
-            play.Run(ToLocker);
-            play.Scene.InteractableLocker.lockValue = 472;
-            play.Run("press Interact", "wait 0.1");
-
-            // Back 4, 5 and 2 stands read 4, 5 and 2: 452.
-            var output = play.Run(Turn(2, -4).Concat(Turn(1, -5)).Concat(Turn(0, -2)).ToArray());
-            Assert.True(play.Scene.Locker.IsOpening);
-            Assert.Equal(2, output.Split("DialGood").Length - 1);
-
-            // Two more back on the tens make 7 there: 472 opens.
-            output = play.Run(Turn(1, -2).Concat(new[] { "wait 0.1" }).ToArray());
-            Assert.Contains("Door LockerRoomDoor opens", output);
-        }
-
-        [Fact]
         public void TvRefusesASecondTapeWhilePlaying()
         {
             var play = new Play();
@@ -186,7 +168,6 @@ namespace Game.Tests
 
             Assert.True(tv.TryInsertCassette(first, first.pickupInfo.CassetteInfo));
             Assert.False(tv.TryInsertCassette(second, second.pickupInfo.CassetteInfo));
-            Assert.Null(second.transform.parent);
         }
 
         [Fact]

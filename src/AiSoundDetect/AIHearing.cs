@@ -32,6 +32,9 @@ namespace AiSoundDetect
         [SerializeField, ReadOnlyInspector] private Vector3 targetObj;
 
         public UnityEvent<GameObject, AiHearingReasonType> onSoundDetected;
+
+        /// <summary>The spot of the last sound heard or alert raised, which the enemy goes to check.</summary>
+        public Vector3 TargetPosition => targetObj;
         private float _alertTimer;
         private bool _wasAlerted;
 
@@ -92,7 +95,8 @@ namespace AiSoundDetect
         }
 
         /// <summary>
-        /// Passes this enemy's own object as the event source, where heard sounds pass the emitter.
+        /// Passes this enemy's own object as the event source, where heard sounds pass the emitter;
+        /// the spot to check is the given position, kept in TargetPosition.
         /// </summary>
         public void TriggerAlert(Vector3 position, AiHearingReasonType reason)
         {

@@ -111,16 +111,20 @@ namespace UnityEngine.AI
         private static readonly List<Area> areas = new List<Area>();
         private static int nextAreaId = 1;
 
-        private static readonly (string name, NavMeshBuildSettings settings)[] agentTypes =
-        {
-            ("Humanoid", new NavMeshBuildSettings { agentTypeID = 0, agentRadius = 0.5f, agentHeight = 2f, agentSlope = 45f, agentClimb = 0.75f }),
-            ("New Agent", new NavMeshBuildSettings { agentTypeID = -1372625422, agentRadius = 0.5f, agentHeight = 2f, agentSlope = 45f, agentClimb = 0.75f })
-        };
+        private static readonly List<(string name, NavMeshBuildSettings settings)> agentTypes = new List<(string name, NavMeshBuildSettings settings)>();
 
         // ------------------------------------------------------------ host API
 
-        /// <summary>Host: declares a walkable box for the named agent type ("Humanoid" or "New Agent"); returns its id.</summary>
-        public static int AddWalkableArea(Bounds box, string agentTypeName = "Humanoid")
+        /// <summary>Host: declares an agent type of the project's settings, replacing one of the same name.</summary>
+        public static void DefineAgentType(string name, NavMeshBuildSettings settings)
+        {
+            var index = agentTypes.FindIndex(t => t.name == name);
+            if (index >= 0) agentTypes[index] = (name, settings);
+            else agentTypes.Add((name, settings));
+        }
+
+        /// <summary>Host: declares a walkable box for the named agent type; returns its id.</summary>
+        public static int AddWalkableArea(Bounds box, string agentTypeName)
         {
             var type = AgentTypeIDFromName(agentTypeName);
             if (type == -1) throw new ArgumentException($"No agent type named '{agentTypeName}'", nameof(agentTypeName));
@@ -145,11 +149,11 @@ namespace UnityEngine.AI
         // ------------------------------------------------------------ settings
 
         /// <summary>The number of agent types.</summary>
-        public static int GetSettingsCount() => agentTypes.Length;
+        public static int GetSettingsCount() => agentTypes.Count;
 
         /// <summary>The settings of the agent type at the index (agentTypeID -1 when out of range).</summary>
         public static NavMeshBuildSettings GetSettingsByIndex(int index) =>
-            index >= 0 && index < agentTypes.Length ? agentTypes[index].settings : new NavMeshBuildSettings { agentTypeID = -1 };
+            index >= 0 && index < agentTypes.Count ? agentTypes[index].settings : new NavMeshBuildSettings { agentTypeID = -1 };
 
         /// <summary>The name of the agent type with the id, or null.</summary>
         public static string GetSettingsNameFromID(int agentTypeID)
@@ -161,7 +165,7 @@ namespace UnityEngine.AI
             return null;
         }
 
-        /// <summary>The settings of the agent type (Humanoid's sizes for an unknown id).</summary>
+        /// <summary>The settings of the agent type (the first declared type's sizes for an unknown id).</summary>
         internal static NavMeshBuildSettings SettingsFor(int agentTypeID)
         {
             foreach (var (_, settings) in agentTypes)
@@ -175,7 +179,7 @@ namespace UnityEngine.AI
 
         // ------------------------------------------------------------ queries
 
-        /// <summary>The nearest walkable point of the Humanoid areas within maxDistance.</summary>
+        /// <summary>The nearest walkable point of agent type 0's areas within maxDistance.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask) =>
             Sample(sourcePosition, out hit, maxDistance, 0, areaMask);
 
@@ -183,7 +187,7 @@ namespace UnityEngine.AI
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, NavMeshQueryFilter filter) =>
             Sample(sourcePosition, out hit, maxDistance, filter.agentTypeID, filter.areaMask);
 
-        /// <summary>The nearest border point of the Humanoid areas around the point.</summary>
+        /// <summary>The nearest border point of agent type 0's areas around the point.</summary>
         public static bool FindClosestEdge(Vector3 sourcePosition, out NavMeshHit hit, int areaMask) =>
             ClosestEdge(sourcePosition, out hit, 0, areaMask);
 
@@ -191,7 +195,7 @@ namespace UnityEngine.AI
         public static bool FindClosestEdge(Vector3 sourcePosition, out NavMeshHit hit, NavMeshQueryFilter filter) =>
             ClosestEdge(sourcePosition, out hit, filter.agentTypeID, filter.areaMask);
 
-        /// <summary>A straight-line path over the Humanoid areas; false when the start is not walkable.</summary>
+        /// <summary>A straight-line path over agent type 0's areas; false when the start is not walkable.</summary>
         public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path) =>
             FillPath(sourcePosition, targetPosition, 0, areaMask, path);
 
@@ -504,7 +508,7 @@ namespace UnityEngine.AI
         [NonSerialized] private int lastTickFrame = -1;
         [NonSerialized] private int pathFrame = -1;
 
-        /// <summary>The agent type whose walkable areas it uses (0: Humanoid).</summary>
+        /// <summary>The agent type whose walkable areas it uses (0 unless set).</summary>
         public int agentTypeID { get => agentTypeIdValue; set => agentTypeIdValue = value; }
 
         /// <summary>How far the transform sits above the surface.</summary>

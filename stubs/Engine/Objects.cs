@@ -63,6 +63,9 @@ namespace UnityEngine
         /// <summary>The scene's active objects of the type.</summary>
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindLive(typeof(T), false).Cast<T>().ToArray();
 
+        /// <summary>The scene's objects of the type, with inactive objects and disabled components if asked.</summary>
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Engine.FindLive(typeof(T), includeInactive).Cast<T>().ToArray();
+
         public static T FindObjectOfType<T>() where T : Object => (T)Engine.FindLive(typeof(T), false).FirstOrDefault();
     }
 

@@ -77,7 +77,7 @@ namespace EnemyScripts.Visionary
             {
                 var soundContext = new SoundDetectedActionContext
                 {
-                    SoundSourcePosition = soundSource.transform.position,
+                    SoundSourcePosition = hearing.TargetPosition,
                     DetectionReason = reason
                 };
 
