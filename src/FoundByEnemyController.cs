@@ -114,6 +114,15 @@ public class FoundByEnemyController : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Deactivation ends the coroutine, so its handle is dropped and the next report starts a new
+    /// check.
+    /// </summary>
+    private void OnDisable()
+    {
+        distanceCheckCoroutine = null;
+    }
+
     private void OnDestroy()
     {
         StopDistanceCheck();

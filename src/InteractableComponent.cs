@@ -9,7 +9,7 @@ public abstract class InteractableComponent : MonoBehaviour
 {
     public abstract InteractableType type { get; }
 
-    [SerializeField] protected MeshRenderer MeshRenderer { get; set; }
+    [field: SerializeField] protected MeshRenderer MeshRenderer { get; set; }
 
     protected Outline outline;
 

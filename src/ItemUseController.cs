@@ -62,8 +62,9 @@ public class ItemUseController : MonoBehaviour
                 var (possibleDestroyable, stunController) = ExecuteHitAndFindTargets();
                 
                 // A destroyable counts only if this exact weapon is in its list; any other weapon
-                // would merely give a bad hit.
-                if (possibleDestroyable != null && possibleDestroyable.DestroyableInfo.canBeDestroyedWith.Any(x => x.Weapon == pickupInfo))
+                // would merely give a bad hit. With no info or no list any weapon breaks it.
+                var info = possibleDestroyable?.DestroyableInfo;
+                if (possibleDestroyable != null && (info == null || info.canBeDestroyedWith == null || info.canBeDestroyedWith.Any(x => x.Weapon == pickupInfo)))
                 {
                     IsDestroyableInView = true;
                 }
@@ -109,7 +110,9 @@ public class ItemUseController : MonoBehaviour
         
         if (possibleDestroyable != null)
         {
-            if (possibleDestroyable.DestroyableInfo.canBeDestroyedWith.Any(x => x.Weapon == weapon))
+            // With no info or no weapon list any weapon breaks it, as DestroyDestroyable allows.
+            var info = possibleDestroyable.DestroyableInfo;
+            if (info == null || info.canBeDestroyedWith == null || info.canBeDestroyedWith.Any(x => x.Weapon == weapon))
             {
                 possibleDestroyable.DestroyDestroyable(weapon);
             }

@@ -43,25 +43,24 @@ public class MouseEscape : MonoBehaviour
             // Проверка, осталась ли мышь на месте
             if (Vector3.Distance(transform.position, lastPosition) < 0.1f)
             {
-                // Counts time spent within 0.1 units of the last frame's position; e.g. with a
-                // threshold of 1 and 60 fps, about 60 still frames trigger a random redirect.
+                // Counts time spent within 0.1 units of where the mouse last was when it moved that
+                // far; e.g. with a threshold of 1, a second there triggers a random redirect.
                 stuckTimer += Time.deltaTime;
             }
             else
             {
                 stuckTimer = 0f; // Сбрасываем таймер, если мышь продолжает движение
+                // Kept until the mouse has moved 0.1 units, so slow movement at any frame rate
+                // is not taken for being stuck.
+                lastPosition = transform.position;
             }
-            
-            // Compared per frame, so very slow movement below 0.1 units per frame also counts as
-            // stuck.
-            lastPosition = transform.position;
 
             // Если мышь застряла на стыке стен
             if (stuckTimer >= stuckTimeThreshold)
             {
-                // The flee destination set just below still overrides this random target in the
-                // same frame when the flee sample succeeds.
+                // The random target is kept for this frame instead of the flee destination below.
                 ChangeDirectionToAvoidCorners();
+                return;
             }
             // Обычный алгоритм убегания
             Vector3 fleeDirection = (transform.position - player.transform.position).normalized;

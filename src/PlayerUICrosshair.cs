@@ -16,8 +16,9 @@ public class PlayerUICrosshair : MonoBehaviour
         bool shouldShowCrosshair = itemUseController.IsDestroyableInView || itemUseController.IsStunnableVisionaryInView;
         crosshair.enabled = shouldShowCrosshair;
 
-        // Обновляем текст только если есть stunText и прицел отображается
-        if (stunText != null && shouldShowCrosshair)
+        // Обновляем текст, если есть stunText; without a crosshair no stunnable target is in view,
+        // so the text is cleared.
+        if (stunText != null)
         {
             // The stun text is wanted only for a stunnable target with a positive stun duration.
             bool newShouldShowStunText = itemUseController.IsStunnableVisionaryInView && itemUseController.CurrentStunDuration > 0;

@@ -125,7 +125,8 @@ public class PlayerUISlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
     private void CreateForegroundImage()
     {
         GameObject obj = new GameObject("ForegroundImage");
-        obj.transform.SetParent(transform);
+        // Local values are kept, so a scaled canvas leaves the icon at scale one inside the slot.
+        obj.transform.SetParent(transform, false);
         foregroundImage = obj.AddComponent<Image>();
 
         RectTransform rectTransform = obj.GetComponent<RectTransform>();

@@ -158,6 +158,9 @@ public class RatBehaviorController : MonoBehaviour
 
         // Disable MouseEscape script
         ToggleMouseEscape(false);
+        // Leaves RunningFromPlayer even when the rat calms down inside the zone, where no walk back
+        // to the centre fires it.
+        stateMachine.FireIfCan(RatTriggers.CalmDown);
 
         // Stop any previous calm behavior
         if (currentBehaviorCoroutine != null)
@@ -228,9 +231,8 @@ public class RatBehaviorController : MonoBehaviour
     private System.Collections.IEnumerator WalkCycle()
     {
         stateMachine.FireIfCan(RatTriggers.SelectedToGo);
-        // The return value is ignored; on failure the point is Vector3.zero and the rat walks
-        // towards the world origin.
-        patrolZone.TryGetRandomPoint(out Vector3 randomPoint);
+        // On failure the rat stays where it is instead of walking towards the world origin.
+        if (!patrolZone.TryGetRandomPoint(out Vector3 randomPoint)) randomPoint = transform.position;
         
         if (navAgent != null && navAgent.isActiveAndEnabled)
         {

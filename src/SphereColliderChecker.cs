@@ -36,11 +36,11 @@ public class SphereColliderChecker : MonoBehaviour, CommonAbstractions.IStateCha
     {
         var closestObjectInViewAndInRange = CanCheckForClosestObject ? CheckClosestObject() : null;
         
-        // Instance IDs compare reference identity; exit and enter events are skipped while
-        // checking is off, even though the current object is cleared.
+        // Instance IDs compare reference identity; when checking is turned off the current object
+        // is cleared with its exit event, and no enter event is sent.
         if (currentInteractableInView?.GetInstanceID() != closestObjectInViewAndInRange?.GetInstanceID())
         {
-            if (currentInteractableInView != null && CanCheckForClosestObject)
+            if (currentInteractableInView != null)
             {
                 onInteractableExit.Invoke(currentInteractableInView);
             }
@@ -83,6 +83,8 @@ public class SphereColliderChecker : MonoBehaviour, CommonAbstractions.IStateCha
     {
         GameObject closestObject = null;
         var closestDistance = float.MaxValue; 
+        // A destroyed object sends no exit message, so it is dropped here.
+        elementsInCurrentInteractionArea.RemoveAll(x => x == null);
 
         foreach (var obj in elementsInCurrentInteractionArea)
         {

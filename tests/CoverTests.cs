@@ -106,7 +106,7 @@ namespace Game.Tests
             play.Run("axis Horizontal 1", "wait 0.2", "axis Horizontal 0", "wait 0.1");
             var start = s.Player.transform.position;
             Assert.True(path.activeSelf);
-            Assert.InRange(path.transform.position.x, start.x + 2.4f, start.x + 2.6f);
+            Assert.InRange(path.transform.position.x, start.x + 1.85f, start.x + 2.1f);
 
             play.Run("press Jump", "wait 0.5");
             Assert.True(s.CoverAutoDash.IsDashing);
@@ -118,11 +118,43 @@ namespace Game.Tests
             Assert.False(s.CoverAutoDash.IsDashing);
             Assert.InRange(Vector3.Distance(start, s.Player.transform.position), 0f, 0.05f);
 
-            play.Run("press Interact", "wait 0.1", "press Jump", "wait 1.5");
+            // Cover entered again offers the dash only after a move.
+            play.Run("press Interact", "wait 0.1", "press Jump", "wait 0.1");
             Assert.False(s.CoverAutoDash.IsDashing);
-            Assert.InRange(s.Player.transform.position.x, start.x + 4.8f, start.x + 5.1f);
+            play.Run("axis Horizontal 1", "wait 0.02", "axis Horizontal 0", "wait 0.1", "press Jump", "wait 1.5");
+            Assert.False(s.CoverAutoDash.IsDashing);
+            Assert.InRange(s.Player.transform.position.x, start.x + 3.8f, start.x + 4.1f);
             Assert.InRange(Mathf.Abs(Model(play).transform.forward.x), 0.99f, 1.01f);
             Assert.InRange(Vector3.Distance(s.CoverLight.transform.position, Model(play).transform.position + s.CoverLightController.pivotOffset), 0f, 0.01f);
+        }
+
+        [Fact]
+        public void ADashWithNoAgentOnTheModelEndsAtOnce()
+        {
+            var play = InCover();
+            var s = play.Scene;
+            var path = s.Player.transform.Find("CoverPathVisualizer").gameObject;
+            play.Run("axis Horizontal 1", "wait 0.3", "axis Horizontal 0", "wait 0.1");
+            Assert.True(path.activeSelf);
+            UnityEngine.Object.Destroy(Model(play).GetComponent<UnityEngine.AI.NavMeshAgent>());
+            Assert.DoesNotContain("Exception", play.Run("wait 0.02", "press Jump", "wait 0.1"));
+            Assert.False(s.CoverAutoDash.IsDashing);
+        }
+
+        [Fact]
+        public void TheRigTakesTheMainCameraWhenNoneIsAssignedAndGivesARootCameraBackToTheRoot()
+        {
+            var play = new Play();
+            var s = play.Scene;
+            play.Run("wait 0.1");
+            s.Camera.transform.SetParent(null);
+            s.CameraRig.cameraTransform = null;
+            s.CameraRig.gameObject.SetActive(true);
+            Assert.Same(s.CameraRig.transform, s.Camera.transform.parent);
+
+            s.CameraRig.DeactivateThirdPersonView();
+            Assert.Null(s.Camera.transform.parent);
+            Assert.True(s.Camera.gameObject.activeInHierarchy);
         }
 
         [Fact]
@@ -186,9 +218,11 @@ namespace Game.Tests
             var s = play.Scene;
             s.Player.transform.position = new Vector3(6.3f, 0.55f, -5f);
             Assert.True(s.CoverDashPositioner.TryFindDashDestination(Vector3.back, Vector3.right, out var destination));
-            Assert.InRange(Vector3.Distance(destination, new Vector3(11.3f, 0f, -5f)), 0f, 0.01f);
+            // The nearest of the edges found around the point 5 ahead, (11.3, 0, -5), and on a ring
+            // about it.
+            Assert.InRange(Vector3.Distance(destination, new Vector3(10.24f, 0f, -5f)), 0f, 0.01f);
             Assert.False(s.CoverDashPositioner.TryFindDashDestination(Vector3.right, Vector3.right, out _));
-            Level.Set(s.CoverDashPositioner, "maxPathLength", 4.9f);
+            Level.Set(s.CoverDashPositioner, "maxPathLength", 3.9f);
             Assert.False(s.CoverDashPositioner.TryFindDashDestination(Vector3.back, Vector3.right, out _));
         }
 

@@ -111,6 +111,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APlayerDeactivatedWhileWatchedIsCaughtOnceSeenAgain()
+        {
+            var play = new Play();
+            var s = play.Scene;
+            play.Run(With(Approach, "wait 2.5"));
+            s.Player.SetActive(false);
+            play.Run("wait 0.1");
+            s.Player.SetActive(true);
+            Assert.Contains("[audio] Player plays Screamer", play.Run("wait 5"));
+        }
+
+        [Fact]
         public void PipeHitOnItsBackStunsItThenItTurnsAndPatrolsOn()
         {
             var play = new Play();
@@ -120,6 +132,10 @@ namespace Game.Tests
                 "axis Mouse Y 22.5", "wait 0.02", "axis Mouse Y 0", "press Crouch", "wait 2.6",
                 "axis Mouse X 25.53", "wait 0.02", "axis Mouse X 0", "axis Vertical 1", "wait 8.1", "axis Vertical 0");
             Assert.Contains("\"Оглушить на 5.0 сек\"", play.Run("wait 0.1", "screen"));
+            // Looking away clears the prompt with the crosshair.
+            play.Run("axis Mouse X 45", "wait 0.02", "axis Mouse X 0", "wait 0.02");
+            Assert.Equal("", s.Crosshair.stunText.text);
+            play.Run("axis Mouse X -45", "wait 0.02", "axis Mouse X 0", "wait 0.02");
 
             var hit = play.Run("press Attack", "wait 1", "screen");
             Assert.Contains("[audio] Player plays StunHit", hit);
@@ -185,6 +201,18 @@ namespace Game.Tests
             Assert.Equal(new Vector3(12f, 0f, 10f), s.CreatureHearing.TargetPosition);
             audio.PlayOneShot(Assets.Footstep);
             Assert.Equal(s.Player.transform.position, s.CreatureHearing.TargetPosition);
+        }
+
+        [Fact]
+        public void ASoundOffItsAreaIsReachedAtTheNearestWalkablePoint()
+        {
+            var play = new Play();
+            var s = play.Scene;
+            play.Run("wait 0.1");
+            // A unit past the floor's north edge, 15 ahead: it stops short of the edge, looks round
+            // and is done well before its 20 s walk would time out.
+            s.CreatureHearing.TriggerAlert(new Vector3(16f, 1f, 31f), AIHearing.AiHearingReasonType.AlertCheckAction);
+            Assert.Contains("Action SoundDetectedAction is done. Popping...", play.Run("wait 19"));
         }
 
         [Fact]

@@ -49,6 +49,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnOutlineOnAnotherLayerKeepsItsOwnColourAndTheOthersStillFade()
+        {
+            var play = new Play();
+            var extra = new GameObject("Other Outline").AddComponent<Outline>();
+            var own = new Color(0f, 0f, 1f, 1f);
+            extra.color = own;
+            Assets.OutlineSettings.outlines.Add(extra);
+            try
+            {
+                Assert.DoesNotContain("Exception", play.Run("wait 0.1"));
+                Assert.Equal(Color.black, extra.color);
+                play.Run("press ToggleFlashlight", "wait 13.5");
+                Assert.Equal(new[] { Color.red, Color.green, Color.white, own }, OutlineColors());
+            }
+            finally
+            {
+                Assets.OutlineSettings.outlines.Remove(extra);
+            }
+        }
+
+        [Fact]
         public void SpotlightDimsNearTheFloorAndBrightensWhenTheWayIsClear()
         {
             var play = new Play();
@@ -102,6 +123,20 @@ namespace Game.Tests
 
             Assert.Equal(new[] { Vector3.zero, Vector3.right, Vector3.up, Vector3.forward }, output.sharedMesh.vertices);
             Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, output.sharedMesh.triangles);
+
+            // Dot decimals read the same where the culture writes a comma.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                Level.Set(tool, "inputMeshFile", new TextAsset("3\n1\n0.5 0 0 1 0 0 0 1.25 0\n9 0 1 2"));
+                tool.ToMesh();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(new[] { new Vector3(0.5f, 0f, 0f), Vector3.right, new Vector3(0f, 1.25f, 0f) }, output.sharedMesh.vertices);
         }
 
         [Fact]

@@ -147,6 +147,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CalmingDownInsideAZoneThatHoldsItsFlightLeavesTheFlightThere()
+        {
+            var play = Recorded(out var log);
+            var s = play.Scene;
+            Level.Set(s.RatZone, "boundsSize", new Vector3(30f, 1f, 30f));
+            WalkIntoTheDetector(play);
+            play.Run("wait 2.5", "axis Mouse X 90", "wait 0.02", "axis Mouse X 0", "axis Vertical 1", "wait 3", "axis Vertical 0", "wait 12");
+
+            var calm = log.FindIndex(e => e.from == RatState.RunningFromPlayer);
+            Assert.True(calm >= 0);
+            Assert.Equal(RatState.Still, log[calm].to);
+            Assert.True(s.RatZone.IsPositionInBoundsIgnoreHeight(log[calm].at));
+            Assert.Contains(log.Skip(calm + 1), e => e.to == RatState.LooksAround || e.to == RatState.Going);
+        }
+
+        [Fact]
         public void TheZoneHoldsItsBordersWhateverTheHeight()
         {
             var zone = new Play().Scene.RatZone;

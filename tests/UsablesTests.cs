@@ -150,6 +150,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithNoInfoAnyWeaponBreaksTheTankAndAMeshThatCannotBeCutSpawnsNothing()
+        {
+            var play = WithCrowbarAtTheTank();
+            var s = play.Scene;
+            var mesh = s.Tank.GetComponent<MeshFilter>().sharedMesh;
+            s.Tank.GetComponent<MeshFilter>().sharedMesh = new Mesh();
+            var hits = play.Run("press Attack", "wait 0.5") + play.Run("press Attack", "wait 0.5");
+            Assert.DoesNotContain("TankBreak", hits);
+            Assert.Null(GameObject.Find("Valve(Clone)"));
+            Assert.True(TankWhole(play));
+
+            s.Tank.GetComponent<MeshFilter>().sharedMesh = mesh;
+            Level.Set(s.Tank, "destroyableInfo", null);
+            var broken = play.Run("wait 0.1", "press Attack", "wait 0.5");
+            Assert.DoesNotContain("Exception", broken);
+            Assert.False(TankWhole(play));
+            Assert.NotNull(GameObject.Find("Valve(Clone)"));
+        }
+
+        [Fact]
         public void AttackDoesNothingWithAnEmptySlotWhileDraggingOrInTheInventory()
         {
             var play = Go(ToCrowbar, Do("press Interact", "press SelectSlot2"), Strafe(0.6f));

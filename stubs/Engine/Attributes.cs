@@ -5,7 +5,7 @@ using System;
 namespace UnityEngine
 {
     /// <summary>Serializes a non-public field.</summary>
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute
     {
     }

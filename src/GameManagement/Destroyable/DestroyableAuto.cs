@@ -88,6 +88,8 @@ namespace GameManagement.Destroyable
             {
                 // === RUNTIME PATH ===
                 SpawnRuntimeChunks(currentFilter, currentMeshRenderer);
+                // A failed validation resets _isDestroyed; nothing is spawned or played then.
+                if (!_isDestroyed) return;
             }
 
             // Spawn inner object
@@ -105,10 +107,11 @@ namespace GameManagement.Destroyable
                     transform.parent);
             }
 
-            // Needs a matching entry in canBeDestroyedWith; with no entry Find returns null and
-            // reading DestroySound throws.
-            var destructionSound = destroyableInfo.canBeDestroyedWith
-                .Find(x => x.Weapon == weapon).DestroySound;
+            // The check above found the weapon's entry; with no info or no weapon list there is no
+            // sound.
+            var destructionSound = destroyableInfo != null && destroyableInfo.canBeDestroyedWith != null
+                ? destroyableInfo.canBeDestroyedWith.Find(x => x.Weapon == weapon).DestroySound
+                : null;
             GetComponent<AudioSourceExtended>().PlayOneShot(destructionSound);
         }
 

@@ -27,10 +27,12 @@ namespace PlayerScripts.Cover
         private CoverPathVisualizer pathVisualizer;
         /// <summary>
         /// Looked up on every access, so it follows whichever model instance PlayerCoverEntrance
-        /// currently holds.
+        /// currently holds; null while there is no model.
         /// </summary>
         private NavMeshAgent navAgent =>
-            coverEntrance.InstantiatedCharacterModel.GetComponent<NavMeshAgent>();
+            coverEntrance.InstantiatedCharacterModel != null
+                ? coverEntrance.InstantiatedCharacterModel.GetComponent<NavMeshAgent>()
+                : null;
 
         [Header("Dash Movement Settings")]
         [SerializeField, Tooltip("Speed of the dash movement")]
@@ -164,6 +166,8 @@ namespace PlayerScripts.Cover
             isAutoDashAvailable = false;
             dashDestination = null;
             dashCoroutine = null;
+            // A dash that found no model or agent moved nothing, so there is nothing to sync.
+            if (navAgent == null) return;
 
             // Синхронизируем CharacterController с новой позицией агента
             var newWorldPos = navAgent.transform.position;

@@ -24,7 +24,6 @@ namespace PlayerScripts.Cover
 
         [SerializeField] private float coverMoveSpeed = 3f;
 
-        [SerializeField]
         [ShowNativeProperty]
         public bool IsPlayerStationary => Mathf.Abs(moveInput.x) < 0.1f;
 
@@ -99,6 +98,8 @@ namespace PlayerScripts.Cover
 
             coverEntrance.ExitCoverMode();
             IsInCover = false;
+            // The next wall starts with no move, so no dash is offered from this wall's direction.
+            lastMoveDirection = Vector3.zero;
         }
 
         public void Update()

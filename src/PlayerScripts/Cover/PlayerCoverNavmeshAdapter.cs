@@ -122,13 +122,12 @@ namespace PlayerScripts.Cover
         public NavMeshHit[] FindAllNavMeshEdges(Vector3 center, float radius)
         {
             NavMeshHit edgeHit;
-            // If the center finds an edge, only that one is returned and the ring scan is skipped.
-            if (NavMesh.FindClosestEdge(center, out edgeHit, queryFilter))
-                return new NavMeshHit[] { edgeHit };
-
             int samples = 8;
-            NavMeshHit[] hits = new NavMeshHit[samples];
+            // The center's edge comes first, then the ring scan adds the others.
+            NavMeshHit[] hits = new NavMeshHit[samples + 1];
             int validCount = 0;
+            if (NavMesh.FindClosestEdge(center, out edgeHit, queryFilter))
+                hits[validCount++] = edgeHit;
 
             for (int i = 0; i < samples; i++)
             {

@@ -25,6 +25,8 @@ namespace PlayerScripts.Cover
         private Transform previousTransform;
         public void OnEnable()
         {
+            // OnEnable runs before Start, so an unassigned camera is taken from the main camera here.
+            if (cameraTransform == null && Camera.main != null) cameraTransform = Camera.main.transform;
             // The old parent is saved so DeactivateThirdPersonView can put the camera back.
             previousTransform = cameraTransform.transform.parent;
             cameraTransform.SetParent(transform, false);
@@ -59,11 +61,15 @@ namespace PlayerScripts.Cover
             // Возвращаем камеру обратно в предыдущее состояние.
             if(previousTransform != null)
             {
-                // Without a saved parent, the camera keeps this rig as parent and only its meshes
-                // are shown again.
                 cameraTransform.SetParent(previousTransform, false);
                 cameraTransform.localPosition = Vector3.zero;
                 cameraTransform.localRotation = Quaternion.identity;
+            }
+            else
+            {
+                // A camera that was at the scene root goes back there, so it is not deactivated
+                // with this rig.
+                cameraTransform.SetParent(null);
             }
             var childRenderers = cameraTransform.GetComponentsInChildren<MeshRenderer>();
             foreach (var renderer in childRenderers)

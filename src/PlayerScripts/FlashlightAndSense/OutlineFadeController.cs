@@ -226,12 +226,13 @@ namespace PlayerScripts.FlashlightAndSense
                 // Используем RenderingLayerMask для определения типа контура
                 uint renderingLayerMask = (uint)outline.RenderingLayer;
                 // The mask must equal exactly one named layer; any other value, including combined
-                // masks, matches no arm and throws at runtime.
+                // masks, keeps the outline's own colour.
                 Color originalColor = renderingLayerMask switch
                 {
                     _ when renderingLayerMask == RenderingLayerMask.GetMask("Enemy") => Color.red,
                     _ when renderingLayerMask == RenderingLayerMask.GetMask("Exit") => Color.green,
-                    _ when renderingLayerMask == RenderingLayerMask.GetMask("InteractObj") => Color.white
+                    _ when renderingLayerMask == RenderingLayerMask.GetMask("InteractObj") => Color.white,
+                    _ => outline.color
                 };
 
                 originalColors.Add(originalColor);

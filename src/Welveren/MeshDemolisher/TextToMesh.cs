@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace Welveren.MeshDemolisher
@@ -40,7 +41,8 @@ namespace Welveren.MeshDemolisher
             List<Vector3> vectors = new List<Vector3>(numVector3);
             for (int i = 0; i < numVector3; ++i)
             {
-                vectors.Add(new Vector3(float.Parse(strs[index]), float.Parse(strs[index + 1]), float.Parse(strs[index + 2])));
+                // The data uses a dot for decimals whatever the machine's culture.
+                vectors.Add(new Vector3(float.Parse(strs[index], CultureInfo.InvariantCulture), float.Parse(strs[index + 1], CultureInfo.InvariantCulture), float.Parse(strs[index + 2], CultureInfo.InvariantCulture)));
                 index += 3;
             }
             // Each tetra record spans four tokens: the first is skipped and the next three become

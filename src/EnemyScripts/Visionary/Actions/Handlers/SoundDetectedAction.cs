@@ -102,11 +102,16 @@ namespace EnemyScripts.Visionary.Actions.Handlers
             elapsedNavigationTime += Time.deltaTime;
 
             float distanceToTarget = Vector3.Distance(context.Executor.navMeshAgent.transform.position, context.SoundSourcePosition);
+            // The agent stops DistanceThreshold short of the point snapped onto the navmesh, which
+            // can lie away from the source itself.
+            bool reachedSnappedPoint = !context.Executor.navMeshAgent.pathPending && context.Executor.navMeshAgent.hasPath &&
+                                       context.Executor.navMeshAgent.remainingDistance <= DistanceThreshold;
     
             // Reaching the source or timing out switches to looking around; a further walk is not
-            // tried.
-            if (distanceToTarget <= DistanceThreshold || elapsedNavigationTime >= MaxNavigationTime)
+            // tried, and the path is dropped so the agent stands still while it turns.
+            if (distanceToTarget <= DistanceThreshold || reachedSnappedPoint || elapsedNavigationTime >= MaxNavigationTime)
             {
+                context.Executor.navMeshAgent.ResetPath();
                 isLookingAround = true;
                 lookAroundTimer = 0f;
                 totalRotation = 0f;
