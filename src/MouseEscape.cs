@@ -21,6 +21,7 @@ public class MouseEscape : MonoBehaviour
     private NavMeshAgent navAgent;
     private float stuckTimer = 0f;
     private Vector3 lastPosition;
+    private bool isAvoidingCorner;
 
     private void Start()
     {
@@ -58,10 +59,13 @@ public class MouseEscape : MonoBehaviour
             // Если мышь застряла на стыке стен
             if (stuckTimer >= stuckTimeThreshold)
             {
-                // The random target is kept for this frame instead of the flee destination below.
+                // The random target is kept instead of the flee destination below.
                 ChangeDirectionToAvoidCorners();
                 return;
             }
+            // A random escape point is walked to before the flight goes on.
+            if (isAvoidingCorner && navAgent.remainingDistance > navAgent.stoppingDistance) return;
+            isAvoidingCorner = false;
             // Обычный алгоритм убегания
             Vector3 fleeDirection = (transform.position - player.transform.position).normalized;
             NavMeshHit hit;
@@ -79,6 +83,14 @@ public class MouseEscape : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// A random escape left unfinished is dropped, so the next flight starts with fleeing.
+    /// </summary>
+    private void OnDisable()
+    {
+        isAvoidingCorner = false;
+    }
+
     // Метод для случайного изменения направления, если мышь застряла на стыке
     private void ChangeDirectionToAvoidCorners()
     {
@@ -91,6 +103,7 @@ public class MouseEscape : MonoBehaviour
         if (NavMesh.SamplePosition(transform.position + randomDirection * randomEscapeLength, out hit, samplePositionMaxDistance, NavMesh.AllAreas))
         {
             navAgent.SetDestination(hit.position);
+            isAvoidingCorner = true;
         }
 
         // Reset even when sampling fails, so the next retry waits another full threshold.

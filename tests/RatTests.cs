@@ -95,6 +95,34 @@ namespace Game.Tests
             Assert.True(Level.RatArea.min.x <= p.x && p.x <= Level.RatArea.max.x && Level.RatArea.min.z <= p.z && p.z <= Level.RatArea.max.z);
         }
 
+        [Fact]
+        public void ASlowerRatIsNotTakenForStuckWhileItRunsAndIsLedOutOfACornerItIsStuckIn()
+        {
+            var play = new Play();
+            var s = play.Scene;
+            // At 4 it runs 0.08 a frame, as the default 6 does above 75 fps.
+            s.RatEscape.speed = 4f;
+            play.Run(WalkToTheRat);
+            // Half a second into its flight and for the next, it slides along the edges with no random turn.
+            for (var i = 0; i < 9; i++)
+            {
+                play.Run("wait 0.1");
+                var v = s.RatAgent.velocity;
+                Assert.True(Mathf.Abs(v.x) < 0.01f || Mathf.Abs(v.z) < 0.01f);
+            }
+
+            // Then it is caught in a corner; a second there sends it to a random point out of it.
+            play.Run("wait 0.5");
+            var corner = s.Rat.transform.position;
+            var farthest = 0f;
+            for (var i = 0; i < 20; i++)
+            {
+                play.Run("wait 0.1");
+                farthest = Mathf.Max(farthest, Flat(s.Rat.transform.position, corner));
+            }
+            Assert.True(farthest > 2f);
+        }
+
         /// <summary>Walks toward the rat, turning to it each 0.1 s, until in its detector; returns the seconds walked.</summary>
         private static float WalkIntoTheDetector(Play play)
         {
