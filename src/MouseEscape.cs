@@ -59,12 +59,11 @@ public class MouseEscape : MonoBehaviour
             // Если мышь застряла на стыке стен
             if (stuckTimer >= stuckTimeThreshold)
             {
-                // The random target is kept instead of the flee destination below.
                 ChangeDirectionToAvoidCorners();
-                return;
             }
-            // A random escape point is walked to before the flight goes on.
-            if (isAvoidingCorner && navAgent.remainingDistance > navAgent.stoppingDistance) return;
+            // A random escape point is walked to before the flight goes on, so the flee destination
+            // below does not replace it.
+            if (isAvoidingCorner && (navAgent.pathPending || navAgent.remainingDistance > navAgent.stoppingDistance)) return;
             isAvoidingCorner = false;
             // Обычный алгоритм убегания
             Vector3 fleeDirection = (transform.position - player.transform.position).normalized;
