@@ -20,7 +20,7 @@ public class FoundByEnemyController : MonoBehaviour
 
     [SerializeField] private ScreamerController screamerController;
 
-    private bool isEnemyNear;
+    private bool isPlayerCaught;
     private List<GameObject> enemies = new List<GameObject>();
     private Coroutine distanceCheckCoroutine;
 
@@ -43,7 +43,7 @@ public class FoundByEnemyController : MonoBehaviour
     /// </summary>
     public void InvokeFoundEvent(GameObject enemy)
     {
-        if (isEnemyNear)
+        if (isPlayerCaught)
         {
             return;
         }
@@ -67,7 +67,7 @@ public class FoundByEnemyController : MonoBehaviour
 
     private IEnumerator CheckDistanceCoroutine()
     {
-        while (!isEnemyNear)
+        while (!isPlayerCaught)
         {
             // Stops when every reported enemy has been destroyed, and clears the list.
             if (!enemies.Where(x => x != null).Any())
@@ -91,7 +91,7 @@ public class FoundByEnemyController : MonoBehaviour
                     VisionaryActionExecutor executor = enemy.GetComponent<VisionaryActionExecutor>();
                     if (executor != null && executor.GetState() == "ChaseActionContext")
                     {
-                        isEnemyNear = true;
+                        isPlayerCaught = true;
                         onPlayerCaughtByEnemy.Invoke(enemy);
                         StopDistanceCheck();
                         yield break;

@@ -59,7 +59,7 @@ public class ItemUseController : MonoBehaviour
             var pickupInfo = currentSlot?.pickedObject?.pickupInfo;
             if (pickupInfo?.PickupType == PickupType.Weapon)
             {
-                var (possibleDestroyable, stunController) = ExecuteHitAndFindTargets();
+                var (possibleDestroyable, stunController) = FindTargetsInReach();
                 
                 // A destroyable counts only if this exact weapon is in its list; any other weapon
                 // would merely give a bad hit. With no info or no list any weapon breaks it.
@@ -106,7 +106,7 @@ public class ItemUseController : MonoBehaviour
     /// </summary>
     public void CommonHit(PickupInfo weapon)
     {
-        var (possibleDestroyable, stunController) = ExecuteHitAndFindTargets();
+        var (possibleDestroyable, stunController) = FindTargetsInReach();
         
         if (possibleDestroyable != null)
         {
@@ -136,7 +136,7 @@ public class ItemUseController : MonoBehaviour
     /// The ray length always equals interactionDistance, 1.5 units along the camera forward;
     /// triggers are ignored so trigger volumes do not block the hit.
     /// </summary>
-    private (IDestroyable, VisionaryStunController) ExecuteHitAndFindTargets()
+    private (IDestroyable, VisionaryStunController) FindTargetsInReach()
     {
         var start     = playerCamera.transform.position;
 

@@ -51,7 +51,7 @@ public class LockerInteractionController : MonoBehaviour
     /// Zero when idle, otherwise the turn direction, +1 or -1, of the dial turning toward
     /// nextStand.
     /// </summary>
-    private int  isRotating;
+    private int  rotationDirection;
     private int  nextStand;
 
     private void Awake()
@@ -78,7 +78,7 @@ public class LockerInteractionController : MonoBehaviour
             var ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             // Hover highlighting only changes while no dial is turning, so the turning dial cannot
             // be swapped.
-            if (isRotating == 0 && Physics.Raycast(ray, out var hit)) 
+            if (rotationDirection == 0 && Physics.Raycast(ray, out var hit)) 
             {
                 var hitGameObject = hit.collider.gameObject;
                 // Dials are recognised by name; the digit after "RotatingElem" is used below as
@@ -97,9 +97,9 @@ public class LockerInteractionController : MonoBehaviour
 
             var scroll = Input.GetAxis("Mouse ScrollWheel");
 
-            if(scroll != 0f && isRotating == 0 && prevLookedAtObject != null)
+            if(scroll != 0f && rotationDirection == 0 && prevLookedAtObject != null)
             {
-                isRotating = scroll > 0f ? 1 : -1;
+                rotationDirection = scroll > 0f ? 1 : -1;
                 // Euler angles are truncated to whole degrees and kept in 0..359 before matching
                 // against the stand table.
                 var currentZAngle = (int)prevLookedAtObject.transform.localEulerAngles.z % 360;
@@ -113,10 +113,10 @@ public class LockerInteractionController : MonoBehaviour
                 var currentStand = Stands.First(x => Math.Abs(x.Item2 - currentZAngle) < 2).Item1;
                 // Wraps around the ten stands, for example stand 9 turning forward gives 0 and
                 // stand 0 turning back gives 9.
-                nextStand = (currentStand + isRotating) % 10;
+                nextStand = (currentStand + rotationDirection) % Stands.Count;
                 if (nextStand < 0)
                 {
-                    nextStand += 10;
+                    nextStand += Stands.Count;
                 }
 
                 if (!audioSource.isPlaying)
@@ -125,13 +125,13 @@ public class LockerInteractionController : MonoBehaviour
                 }
             }
 
-            if (isRotating != 0)
+            if (rotationDirection != 0)
             {
                 // Turns 40 degrees per second, so one 36 degree step takes about 0.9 seconds.
                 prevLookedAtObject.transform.Rotate(
                     0, 
                     0,
-                    isRotating * 40f * Time.deltaTime,
+                    rotationDirection * 40f * Time.deltaTime,
                     Space.Self
                 );
 
@@ -148,20 +148,20 @@ public class LockerInteractionController : MonoBehaviour
                     var stand = Stands.FirstOrDefault(x => Math.Abs(x.Item2 - currentZAngle) < 2).Item1;
                     if (stand == nextStand)
                     {
-                        isRotating = 0;
+                        rotationDirection = 0;
                         
                         // Stand index maps to a digit counting the other way, for example stand 3
                         // reads as digit 7 and stand 0 as 0.
                         stand = (10 - stand) % 10;
-                        var n = int.Parse(prevLookedAtObject.name.Replace("RotatingElem", string.Empty));
-                        var subtrahend = (int)Math.Pow(10, n); 
-                        // Replaces one decimal digit: with n = 1, currentValue 452 and digit 7, 50
-                        // is removed and 70 added, giving 472.
-                        currentValue -= currentValue / subtrahend % 10 * subtrahend;
-                        currentValue += stand * subtrahend;
+                        var digitPlace = int.Parse(prevLookedAtObject.name.Replace("RotatingElem", string.Empty));
+                        var placeValue = (int)Math.Pow(10, digitPlace); 
+                        // Replaces one decimal digit: with digitPlace = 1, currentValue 452 and digit 7,
+                        // 50 is removed and 70 added, giving 472.
+                        currentValue -= currentValue / placeValue % 10 * placeValue;
+                        currentValue += stand * placeValue;
                         // Plays the confirmation sound when this dial's digit matches the same
                         // place in the lock code.
-                        if (currentLocker.lockValue / subtrahend % 10 == stand)
+                        if (currentLocker.lockValue / placeValue % 10 == stand)
                         {
                             audioSource.PlayOneShot(goodRotateSound);   
                         }
@@ -205,7 +205,7 @@ public class LockerInteractionController : MonoBehaviour
         Cursor.lockState = CursorLockMode.Locked;
         IsOpening = false;
         currentValue = 0;
-        isRotating = 0;
+        rotationDirection = 0;
         prevLookedAtObject = null;
         nextStand = 0;
         
@@ -241,7 +241,7 @@ public class LockerInteractionController : MonoBehaviour
 
         IsOpening = true;
         currentValue = 0;
-        isRotating = 0;
+        rotationDirection = 0;
         prevLookedAtObject = null;
         nextStand = 0;
     }

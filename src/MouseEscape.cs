@@ -121,10 +121,10 @@ public class MouseEscape : MonoBehaviour
             var wallDirection = Vector3.Cross(wallHit.normal, Vector3.up).normalized;
 
             // Убедимся, что движение идет не к игроку
-            var toPlayerDirection = transform.position - player.transform.position;
+            var awayFromPlayerDirection = transform.position - player.transform.position;
             // A negative dot product means the wall tangent points against the away-from-player
             // vector, so it is flipped.
-            if (Vector3.Dot(toPlayerDirection.normalized, wallDirection) < 0)
+            if (Vector3.Dot(awayFromPlayerDirection.normalized, wallDirection) < 0)
             {
                 wallDirection = -wallDirection; // Если направление к игроку, обратим его
             }
@@ -138,12 +138,12 @@ public class MouseEscape : MonoBehaviour
             else
             {
                 // Если по направлению идти нельзя, выбираем противоположное направление
-                NavMeshHit randomHit;
+                NavMeshHit reverseHit;
                 // Tries the reverse tangent, which may lead towards the player; if both fail, the
                 // destination is left unchanged.
-                if (NavMesh.SamplePosition(transform.position - wallDirection * randomEscapeLength, out randomHit, samplePositionMaxDistance, NavMesh.AllAreas))
+                if (NavMesh.SamplePosition(transform.position - wallDirection * randomEscapeLength, out reverseHit, samplePositionMaxDistance, NavMesh.AllAreas))
                 {
-                    navAgent.SetDestination(randomHit.position);
+                    navAgent.SetDestination(reverseHit.position);
                 }
             }
         }

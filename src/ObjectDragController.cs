@@ -76,13 +76,13 @@ public class ObjectDragController : MonoBehaviour
         draggingObject.SetActive(true);
         previousDraggingObjectPosition = draggingObject.transform.position;
 
-        var promisingCollider = draggingObject.GetComponent<Collider>();
-        if (promisingCollider != null)
+        var objectCollider = draggingObject.GetComponent<Collider>();
+        if (objectCollider != null)
         {
             // The held object is removed from the nearby list and its collider turned off, and
             // closest-object checks pause while holding.
-            pickupRadius.OnTriggerExit(promisingCollider);
-            promisingCollider.enabled = false;
+            pickupRadius.OnTriggerExit(objectCollider);
+            objectCollider.enabled = false;
         }
         pickupRadius.CanCheckForClosestObject = false;
         
@@ -101,10 +101,10 @@ public class ObjectDragController : MonoBehaviour
         objectRigidbody.isKinematic = false;
         
         draggingObject.SetActive(true);
-        var promisingCollider = draggingObject.GetComponent<Collider>();
-        if (promisingCollider != null)
+        var objectCollider = draggingObject.GetComponent<Collider>();
+        if (objectCollider != null)
         {
-            promisingCollider.enabled = true;
+            objectCollider.enabled = true;
         }
 
         draggingObject = null;

@@ -46,10 +46,10 @@ public class ObjectPickUpController : MonoBehaviour
                 // longer offered.
                 inventory.PickObject(pickupInRadius, inventory.NextEmptySlot);
                 
-                var promisingCollider = pickupInRadius.GetComponent<Collider>();
-                if (promisingCollider != null)
+                var objectCollider = pickupInRadius.GetComponent<Collider>();
+                if (objectCollider != null)
                 {
-                    pickupRadius.OnTriggerExit(promisingCollider);
+                    pickupRadius.OnTriggerExit(objectCollider);
                 }
             }
         }

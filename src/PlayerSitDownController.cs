@@ -127,9 +127,9 @@ public class PlayerSitDownController : IStateMachineControllable<CrawlingState, 
         Ray ray = new Ray(controllerStartPosition, transform.up);
 
         // this is a distance we want to check to be above
-        float count = (capsuleStandingHeight - controller.height) / 2;
+        float checkDistance = (capsuleStandingHeight - controller.height) / 2;
 
-        if (Physics.Raycast(ray, count))
+        if (Physics.Raycast(ray, checkDistance))
         {
             return true;
         }

@@ -37,7 +37,7 @@ public class PlayerUIDragnDrop : MonoBehaviour, IPointerDownHandler, IDragHandle
                 DialogWindow.Hide();
                 OnPointerUp(null);
             }
-            TriggerPointExitForAllSlots();
+            TriggerPointerExitForAllSlots();
         }
     }
 
@@ -221,7 +221,7 @@ public class PlayerUIDragnDrop : MonoBehaviour, IPointerDownHandler, IDragHandle
         return null;
     }
 
-    private void TriggerPointExitForAllSlots()
+    private void TriggerPointerExitForAllSlots()
     {
         // Guards the case where Start has not run yet or the canvas is inactive.
         if (inventoryCanvas?.isActiveAndEnabled == true)

@@ -23,7 +23,7 @@ public class PlayerUIInteractableObjects : MonoBehaviour
     /// The whole TV prompt state is kept in a record so a change in any field triggers a refresh
     /// through record equality.
     /// </summary>
-    private TvInfo _isShowingTvPrompt;
+    private TvInfo _tvPrompt;
 
     private ActivePromptType currentType;
 
@@ -49,7 +49,7 @@ public class PlayerUIInteractableObjects : MonoBehaviour
         _isShowingTakedownPrompt = false;
         // Initialized here because the record starts as null, and GetActivePromptType reads
         // showTv.
-        _isShowingTvPrompt = new (false, false, "");
+        _tvPrompt = new (false, false, "");
     }
 
     public void OnPickupInView(string pickupName, bool isInventoryHaveEmptySlot)
@@ -185,9 +185,9 @@ public class PlayerUIInteractableObjects : MonoBehaviour
         TvInfo newInfo = new (show, showButton, message);
         // Record comparison is by value, so repeated calls with the same show, button and text do
         // nothing.
-        if(_isShowingTvPrompt != newInfo)
+        if(_tvPrompt != newInfo)
         {
-            _isShowingTvPrompt = newInfo;
+            _tvPrompt = newInfo;
             UpdateUnifiedPrompt();
         }
     }
@@ -211,7 +211,7 @@ public class PlayerUIInteractableObjects : MonoBehaviour
                 textMesh.text = string.Empty;
                 // Clearing the TV info here means the next ShowTvPrompt with the old values counts
                 // as a change and redraws.
-                _isShowingTvPrompt = new (false, false, "");
+                _tvPrompt = new (false, false, "");
                 break;
             case ActivePromptType.Takedown:
                 interactButton.enabled = true;
@@ -222,8 +222,8 @@ public class PlayerUIInteractableObjects : MonoBehaviour
                 textMesh.text = coverMessage;
                 break;
             case ActivePromptType.Tv:
-                interactButton.enabled = _isShowingTvPrompt.showTvButton;
-                textMesh.text = _isShowingTvPrompt.text;
+                interactButton.enabled = _tvPrompt.showTvButton;
+                textMesh.text = _tvPrompt.text;
                 break;
             case ActivePromptType.Locker:
                 interactButton.enabled = true;
@@ -242,7 +242,7 @@ public class PlayerUIInteractableObjects : MonoBehaviour
     {
         if (_isShowingTakedownPrompt) return ActivePromptType.Takedown;
         if (_isShowingCoverPrompt) return ActivePromptType.Cover;
-        if (_isShowingTvPrompt.showTv) return ActivePromptType.Tv;
+        if (_tvPrompt.showTv) return ActivePromptType.Tv;
         if (_isShowingLockerPrompt) return ActivePromptType.Locker;
         return ActivePromptType.None;
     }

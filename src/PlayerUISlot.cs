@@ -22,7 +22,7 @@ public class PlayerUISlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
     private Image slotBackgroundImage;
     private Image foregroundImage;
     private GifPlayer gifPlayer;
-    private UIEffect uIEffect;
+    private UIEffect uiEffect;
     private bool isCurrentlyDragging;
 
     public int Row { get; private set; }
@@ -42,14 +42,14 @@ public class PlayerUISlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         // An empty slot lights up as a drop target while a drag is active.
         if (isCurrentlyDragging && IsEmpty)
         {
-            uIEffect.enabled = true;
+            uiEffect.enabled = true;
         }
     }
 
     public void OnPointerExit(PointerEventData eventData)
     {
         // After exit, the highlight stays only on slots that can combine with the dragged item.
-        uIEffect.enabled = CanCombine;
+        uiEffect.enabled = CanCombine;
         gifPlayer.enabled = false;
         onNonEmptySlotHovered.Invoke(CreateEventBody(isHovered: false));
     }
@@ -60,7 +60,7 @@ public class PlayerUISlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         slotBackgroundImage = GetComponent<Image>();
         slotBackgroundImage.raycastTarget = true;
         gifPlayer = GetComponent<GifPlayer>();
-        uIEffect = GetComponent<UIEffect>();
+        uiEffect = GetComponent<UIEffect>();
 
         gifPlayer.ApplyRandomFrame();
 
@@ -80,7 +80,7 @@ public class PlayerUISlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         // When a drag ends, the combine flag and highlight are cleared on every slot.
         if (!isCurrentlyDragging)
         {
-            uIEffect.enabled = false;
+            uiEffect.enabled = false;
             CanCombine = false;
         }
         else if (pickedObject != null)
@@ -95,8 +95,8 @@ public class PlayerUISlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
         // Empty slots get the hover color here, which is what the drop-target highlight in
         // OnPointerEnter shows.
-        uIEffect.shadowColor = CanCombine ? combineShadowColor : hoverShadowColor;
-        uIEffect.enabled = CanCombine;
+        uiEffect.shadowColor = CanCombine ? combineShadowColor : hoverShadowColor;
+        uiEffect.enabled = CanCombine;
     }
 
     public void SetSlotItem(PickupComponent slotItem)

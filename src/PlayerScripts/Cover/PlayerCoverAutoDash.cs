@@ -84,11 +84,11 @@ namespace PlayerScripts.Cover
 
             // On success the destination is stored and the preview drawn, which is what lets
             // OnJump start the dash.
-            if (dashPositioner.TryFindDashDestination(wallNormal, moveDirection, out Vector3 searchPoint))
+            if (dashPositioner.TryFindDashDestination(wallNormal, moveDirection, out Vector3 destination))
             {
-                dashDestination = searchPoint;
+                dashDestination = destination;
                 isAutoDashAvailable = true;
-                pathVisualizer?.ShowPath(transform.position, searchPoint);
+                pathVisualizer?.ShowPath(transform.position, destination);
                 return true;
             }
 
@@ -146,8 +146,8 @@ namespace PlayerScripts.Cover
             agent.SetDestination(dashDestination.Value);
 
             // Play dashing animation
-            var model_anim = model.GetComponent<PlayerCoverAnimator>();
-            model_anim?.HandleDashingState();
+            var modelAnim = model.GetComponent<PlayerCoverAnimator>();
+            modelAnim?.HandleDashingState();
 
             // Ждем прибытия
             while (agent.pathPending || agent.remainingDistance > 0.1f) yield return null;

@@ -61,10 +61,10 @@ namespace PlayerScripts.Cover
             // Calculate direction along the wall (perpendicular to wall normal)
             Vector3 wallDirection = Vector3.Cross(Vector3.up, wallNormal.Value).normalized;
             modeManager.InstantiatedCharacterModel.transform.rotation = Quaternion.LookRotation(wallDirection, Vector3.up);
-            var cAnim = modeManager.InstantiatedCharacterModel.GetComponent<PlayerCoverAnimator>();
-            if (cAnim != null)
+            var coverAnimator = modeManager.InstantiatedCharacterModel.GetComponent<PlayerCoverAnimator>();
+            if (coverAnimator != null)
             {
-                cAnim.InCoverIdleState();
+                coverAnimator.InCoverIdleState();
             }
 
             // Example: wall point (0,0,0) with normal (0,0,1) and offset 0.5 gives (0,0,0.5).
@@ -84,7 +84,7 @@ namespace PlayerScripts.Cover
             }
             modeManager.SetCameraPivot(modeManager.InstantiatedCharacterModel.transform);
             // Success is always reported; the animator may be null if the model has none.
-            return (true, cAnim);
+            return (true, coverAnimator);
         }
 
         /// <summary>

@@ -22,13 +22,13 @@ namespace PlayerScripts.Cover
 
         private float currentHorizontalAngle = 0f;              // Текущий горизонтальный угол
         private float currentVerticalAngle = 0f;                // Текущий вертикальный угол
-        private Transform previousTransform;
+        private Transform previousParent;
         public void OnEnable()
         {
             // OnEnable runs before Start, so an unassigned camera is taken from the main camera here.
             if (cameraTransform == null && Camera.main != null) cameraTransform = Camera.main.transform;
             // The old parent is saved so DeactivateThirdPersonView can put the camera back.
-            previousTransform = cameraTransform.transform.parent;
+            previousParent = cameraTransform.transform.parent;
             cameraTransform.SetParent(transform, false);
             var childRenderers = cameraTransform.GetComponentsInChildren<MeshRenderer>();
             foreach (var renderer in childRenderers)
@@ -59,9 +59,9 @@ namespace PlayerScripts.Cover
         public void DeactivateThirdPersonView()
         {
             // Возвращаем камеру обратно в предыдущее состояние.
-            if(previousTransform != null)
+            if(previousParent != null)
             {
-                cameraTransform.SetParent(previousTransform, false);
+                cameraTransform.SetParent(previousParent, false);
                 cameraTransform.localPosition = Vector3.zero;
                 cameraTransform.localRotation = Quaternion.identity;
             }
@@ -91,12 +91,12 @@ namespace PlayerScripts.Cover
             }
         }
 
-        public void InitializeAngle(Transform angle)
+        public void InitializeAngle(Transform angleSource)
         {
-            if (angle != null)
+            if (angleSource != null)
             {
                 // Инвертируем угол (добавляем 180 градусов)
-                currentHorizontalAngle = angle.eulerAngles.y + 180f;
+                currentHorizontalAngle = angleSource.eulerAngles.y + 180f;
                 currentVerticalAngle = 0f; // Сбрасываем вертикальный угол
             }
         }
@@ -150,7 +150,7 @@ namespace PlayerScripts.Cover
             cameraTransform.LookAt(lookAtPoint);
         }
 
-        private Vector3 CalculateDesiredPosition(Vector3 pivot)
+        private Vector3 CalculateDesiredPosition(Vector3 lookAtPoint)
         {
             // Углы (Y: горизонтальный, X: вертикальный)
             float horizontalRad = currentHorizontalAngle * Mathf.Deg2Rad;
@@ -167,13 +167,13 @@ namespace PlayerScripts.Cover
                 Mathf.Cos(horizontalRad) * horizontalDistance
             );
 
-            return pivot + offset;
+            return lookAtPoint + offset;
         }
 
-        private Vector3 HandleCollision(Vector3 pivot, Vector3 desiredPosition)
+        private Vector3 HandleCollision(Vector3 lookAtPoint, Vector3 desiredPosition)
         {
             // Вектор направления от цели к месту, где должна быть камера
-            Vector3 direction = desiredPosition - pivot;
+            Vector3 direction = desiredPosition - lookAtPoint;
             float distanceToTarget = direction.magnitude;
             direction.Normalize();
 
@@ -183,7 +183,7 @@ namespace PlayerScripts.Cover
             RaycastHit hit;
 
             // Используем Raycast или SphereCast. Raycast быстрее, SphereCast чище при углах.
-            if (Physics.SphereCast(pivot, collisionRadius, direction, out hit, distanceToTarget, layerMask))
+            if (Physics.SphereCast(lookAtPoint, collisionRadius, direction, out hit, distanceToTarget, layerMask))
             {
                 // Столкновение! Камера должна остановиться на точке столкновения.
                 // Смещаем позицию камеры назад по лучу на величину, близкую к реальной дистанции,
@@ -192,7 +192,7 @@ namespace PlayerScripts.Cover
                 // Минимальное смещение, чтобы камера не застревала в объекте
                 float correctedDistance = Mathf.Max(0.2f, hit.distance - collisionRadius);
 
-                return pivot + (direction * correctedDistance);
+                return lookAtPoint + (direction * correctedDistance);
             }
             else
             {

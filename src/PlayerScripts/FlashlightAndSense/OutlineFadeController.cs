@@ -166,9 +166,9 @@ namespace PlayerScripts.FlashlightAndSense
         {
             for (int i = 0; i < outlines.Count; i++)
             {
-                Color targetColor = direction > 0 ? HiddenColor : originalColors[i];
-                Color originColor = direction > 0 ? originalColors[i] : HiddenColor;
-                outlines[i].color = Color.Lerp(targetColor, originColor, progress);
+                Color fromColor = direction > 0 ? HiddenColor : originalColors[i];
+                Color toColor = direction > 0 ? originalColors[i] : HiddenColor;
+                outlines[i].color = Color.Lerp(fromColor, toColor, progress);
             }
         }
 

@@ -11,7 +11,7 @@ namespace EnemyScripts.Visionary.Stun
         /// Dot product against forward must be below -0.5, so the attacker has to be more than 120
         /// degrees off the facing direction, a 120-degree cone behind the creature.
         /// </summary>
-        private const float BehindAngleThreshold = 0.5f;
+        private const float BehindDotThreshold = 0.5f;
 
         private VisionaryActionExecutor actionExecutor;
 
@@ -105,7 +105,7 @@ namespace EnemyScripts.Visionary.Stun
 
             // Forward is assumed unit length; an attacker at the same position gives a zero
             // direction, dot 0, and counts as not behind.
-            return dot < -BehindAngleThreshold;
+            return dot < -BehindDotThreshold;
         }
 
         public float GetStunDuration(PickupInfo weapon)
