@@ -190,7 +190,7 @@ public class LockerInteractionController : MonoBehaviour
         if (obj == null)
             return null;
 
-        return obj?.GetComponent<InteractableLocker>();
+        return obj.GetComponent<InteractableLocker>();
     }
 
     /// <summary>

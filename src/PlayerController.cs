@@ -7,7 +7,7 @@ using UnityEngine.Events;
 [DisallowMultipleComponent]
 [RequireComponent(typeof(PlayerSitDownController))]
 [RequireComponent(typeof(CharacterController))]
-public class PlayerController : MonoBehaviour, CommonAbstractions.IStateChangeHandler<CrawlingState, CrawlingTrigger>
+public class PlayerController : MonoBehaviour, IStateChangeHandler<CrawlingState, CrawlingTrigger>
 {
     /// <summary>
     /// A small constant downward push keeps the CharacterController grounded so isGrounded stays

@@ -87,7 +87,7 @@ public class PlayerUISlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         {
             // Recipes match in either operand order. Empty slots keep CanCombine false during a
             // drag.
-            CanCombine = System.Linq.Enumerable.Any(ScriptableSingleton<CraftRecipes>.Instance.Recipes, x => (x.leftOperand == pickedObject.pickupInfo
+            CanCombine = ScriptableSingleton<CraftRecipes>.Instance.Recipes.Any(x => (x.leftOperand == pickedObject.pickupInfo
                 && x.rightOperand == newDraggingItem.pickupInfo)
                 || (x.rightOperand == pickedObject.pickupInfo
                 && x.leftOperand == newDraggingItem.pickupInfo));

@@ -11,7 +11,7 @@ using UnityEngine.Events;
 /// Keeps the interactables inside the trigger sphere and picks the closest one that is both in the
 /// camera frame and unobstructed.
 /// </summary>
-public class SphereColliderChecker : MonoBehaviour, CommonAbstractions.IStateChangeHandler<UIMode, UIModeTrigger>
+public class SphereColliderChecker : MonoBehaviour, IStateChangeHandler<UIMode, UIModeTrigger>
 {
     public UnityEvent<GameObject> onInteractableInView;
     public UnityEvent<GameObject> onInteractableExit; 
@@ -110,9 +110,8 @@ public class SphereColliderChecker : MonoBehaviour, CommonAbstractions.IStateCha
         var screenPos = mainCamera.WorldToViewportPoint(targetPoint);
         // Viewport coordinates inside 0..1 with positive depth mean the point is on screen and in
         // front of the camera.
-        var result = screenPos.x is >= 0 and <= 1
-                     && screenPos.y is >= 0 and <= 1
-                     && screenPos.z > 0;
-        return result;
+        return screenPos.x is >= 0 and <= 1
+               && screenPos.y is >= 0 and <= 1
+               && screenPos.z > 0;
     }
 }

@@ -33,7 +33,7 @@ public class TvInteractionController : MonoBehaviour
         GameObject interactable = sphereColliderChecker.GetCurrentInteractableInViewOrNull();
         if (interactable == null)
             return null;
-        return interactable?.GetComponent<InteractableTv>();
+        return interactable.GetComponent<InteractableTv>();
     }
 
     private void TryInsertCassette()

@@ -26,8 +26,7 @@ namespace CommonAbstractions
         
         public static IStackableAction<IActionContext> CreateHandler(IActionContext context)
         {
-            var contextType = context.GetType();
-            string contextName = contextType.Name;
+            string contextName = context.GetType().Name;
         
             // With no entry the executor gets a null handler and the context stays on the stack
             // with nothing running it.

@@ -159,8 +159,7 @@ namespace CommonAbstractions
                 return;
             }
 
-            var currentContext = PeekContext();
-            var context = ModifyBeforeApplying(currentContext);
+            var context = ModifyBeforeApplying(PeekContext());
             currentAction = ActionFactory.CreateHandler(context);
             
             // A missing handler was already logged by the factory; the stack just stalls.

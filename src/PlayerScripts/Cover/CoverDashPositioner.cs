@@ -78,7 +78,7 @@ namespace PlayerScripts.Cover
                         transform.position,
                         edgeHit.position,
                         maxPathLength,
-                        out float pathLength))
+                        out _))
                     {
                         // Picks the nearest edge by straight-line distance; path length only
                         // filters against maxPathLength.

@@ -183,7 +183,7 @@ namespace PlayerScripts.Cover
             {
                 UpdateModelRotationAfterDash();
                 // Return to idle animation state
-                var modelAnim = coverEntrance.InstantiatedCharacterModel.GetComponent<PlayerScripts.MainCharacterPrefab.PlayerCoverAnimator>();
+                var modelAnim = coverEntrance.InstantiatedCharacterModel.GetComponent<PlayerCoverAnimator>();
                 modelAnim?.InCoverIdleState();
             }
             // The camera and light jump straight to the new pivot instead of easing over from the
@@ -195,7 +195,7 @@ namespace PlayerScripts.Cover
         private void UpdateModelRotationAfterDash()
         {
             // Get the current edge information at new position
-            if (navmeshAdapter.TryGetNavMeshEdgeInfo(transform.position, out Vector3 edgeTangent, out Vector3 edgeNormal, out Vector3 closestPoint))
+            if (navmeshAdapter.TryGetNavMeshEdgeInfo(transform.position, out Vector3 edgeTangent, out _, out _))
             {
                 // Align model to face along the edge (similar to PlayerCoverController)
                 coverEntrance.InstantiatedCharacterModel.transform.rotation = Quaternion.LookRotation(edgeTangent, Vector3.up);
@@ -232,10 +232,10 @@ namespace PlayerScripts.Cover
             // Return to idle animation
             if (coverEntrance.InstantiatedCharacterModel != null)
             {
-                var modelAnim = coverEntrance.InstantiatedCharacterModel.GetComponent<PlayerScripts.MainCharacterPrefab.PlayerCoverAnimator>();
+                var modelAnim = coverEntrance.InstantiatedCharacterModel.GetComponent<PlayerCoverAnimator>();
                 if (modelAnim != null)
                 {
-                    modelAnim?.InCoverIdleState();
+                    modelAnim.InCoverIdleState();
                 }
             }
         }

@@ -67,12 +67,9 @@ namespace PlayerScripts.Cover
         /// </summary>
         public bool IsPositionOnNavMeshForAgent(Vector3 position, float maxDistance = 1.0f)
         {
-            NavMeshHit hit;
             // True if any NavMesh point lies within maxDistance, so points up to 1 unit off the
             // mesh still count.
-            bool result = NavMesh.SamplePosition(position, out hit, maxDistance, queryFilter);
-            
-            return result;
+            return NavMesh.SamplePosition(position, out _, maxDistance, queryFilter);
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace PlayerScripts.Cover
             // OnEnable runs before Start, so an unassigned camera is taken from the main camera here.
             if (cameraTransform == null && Camera.main != null) cameraTransform = Camera.main.transform;
             // The old parent is saved so DeactivateThirdPersonView can put the camera back.
-            previousParent = cameraTransform.transform.parent;
+            previousParent = cameraTransform.parent;
             cameraTransform.SetParent(transform, false);
             var childRenderers = cameraTransform.GetComponentsInChildren<MeshRenderer>();
             foreach (var renderer in childRenderers)
@@ -177,13 +177,10 @@ namespace PlayerScripts.Cover
             float distanceToTarget = direction.magnitude;
             direction.Normalize();
 
-            // Задаем маску слоев для Raycast-проверки (лучше использовать конкретную маску, а не -1)
-            int layerMask = (int)layerMaskValue;
-
             RaycastHit hit;
 
             // Используем Raycast или SphereCast. Raycast быстрее, SphereCast чище при углах.
-            if (Physics.SphereCast(lookAtPoint, collisionRadius, direction, out hit, distanceToTarget, layerMask))
+            if (Physics.SphereCast(lookAtPoint, collisionRadius, direction, out hit, distanceToTarget, layerMaskValue))
             {
                 // Столкновение! Камера должна остановиться на точке столкновения.
                 // Смещаем позицию камеры назад по лучу на величину, близкую к реальной дистанции,

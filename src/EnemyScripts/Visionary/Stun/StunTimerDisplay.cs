@@ -85,9 +85,7 @@ namespace EnemyScripts.Visionary.Stun
 
             // Set in world space each frame, so the text stays upright above the enemy even when
             // the parent rotates.
-            Vector3 enemyPosition = transform.position;
-            Vector3 offsetPosition = enemyPosition + Vector3.up * heightOffset;
-            textTransform.position = offsetPosition;
+            textTransform.position = transform.position + Vector3.up * heightOffset;
         }
 
         private void BillboardToCamera()
@@ -95,8 +93,7 @@ namespace EnemyScripts.Visionary.Stun
             if (mainCamera == null || textTransform == null)
                 return;
 
-            Vector3 cameraPosition = mainCamera.transform.position;
-            Vector3 directionToCamera = cameraPosition - textTransform.position;
+            Vector3 directionToCamera = mainCamera.transform.position - textTransform.position;
             // Only yaw is used, so the text stays vertical; with the camera straight overhead the
             // tiny direction is skipped to avoid a zero LookRotation.
             directionToCamera.y = 0f;

@@ -45,8 +45,7 @@ namespace EnemyScripts.Visionary.Stun
 
         private StunnedActionContext GetStunnedActionContext()
         {
-            var context = actionExecutor.PeekContext();
-            return context as StunnedActionContext;
+            return actionExecutor.PeekContext() as StunnedActionContext;
         }
 
         private void Awake()

@@ -61,12 +61,11 @@ namespace PlayerScripts.Effects.UI
             // Shrink fill from the right according to remaining duration
             if (fillImage != null)
             {
-                RectTransform fillRect = fillImage.GetComponent<RectTransform>();
                 // Assumes a 200-unit-wide bar that is stretched horizontally. At 25% remaining the
                 // right edge moves in by 150.
                 fillImage.rectTransform.offsetMax = new Vector2(
                     -(1f - _effectData.NormalizedProgress) * 200f,
-                    fillRect.offsetMax.y
+                    fillImage.rectTransform.offsetMax.y
                 );
             }
         }
