@@ -1,5 +1,5 @@
 using UnityEngine;
-using NaughtyAttributes;   // <-- NaughtyAttributes is imported here
+using NaughtyAttributes;
 using UnityEngine.AI;
 using UnityEngine.Serialization;
 

@@ -7,11 +7,11 @@ namespace EnemyScripts.Visionary.Actions.Handlers
 {
     public class ChaseAction : IStackableAction<ChaseActionContext>
     {
+        private const float ChaseSpeed = 8f;
         /// <summary>
         /// The chase ends after 5 seconds in a row without sight; any frame of visibility resets
         /// the count.
         /// </summary>
-        private const float ChaseSpeed = 8f;
         private const float ChaseTerminationTime = 5f;
         private float outOfViewTimer = 0f;
         private ChaseActionContext context;
