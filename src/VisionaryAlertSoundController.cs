@@ -1,7 +1,7 @@
 using UnityEngine;
 using CommonAbstractions;
-using EnemyScripts.Visionary.Actions; // Needed for VisionaryActionExecutor
-using Stateless; // Needed for Transition
+using EnemyScripts.Visionary.Actions;
+using Stateless;
 
 /// <summary>
 /// Plays the alert sound once per entry into the alert action; the executor's state names are

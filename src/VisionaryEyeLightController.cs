@@ -2,8 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using CommonAbstractions;
-using Stateless; // Needed for Transition
-using EnemyScripts.Visionary.Actions;     // Needed for VisionaryActionExecutor
+using Stateless;
+using EnemyScripts.Visionary.Actions;
 
 [DisallowMultipleComponent]
 [RequireComponent(typeof(VisionaryActionExecutor))]
