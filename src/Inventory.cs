@@ -34,44 +34,44 @@ public class Inventory : MonoBehaviour, CommonAbstractions.IStateChangeHandler<U
 
     public bool HaveEmptySlot => NextEmptySlot != null;
 
-    public void EatFood(PickupComponent @object, PlayerUISlot sourceSlot)
+    public void EatFood(PickupComponent pickup, PlayerUISlot sourceSlot)
     {
         // The slot is emptied before the object is destroyed so it never points to a destroyed
         // item.
         sourceSlot.SetSlotItem(null);
-        ClearPickupFromHand(@object);
+        ClearPickupFromHand(pickup);
 
         // Keeps the info before destroying, because the effect is applied afterwards.
-        PickupInfo food = @object.pickupInfo;
-        Destroy(@object.gameObject);
+        PickupInfo food = pickup.pickupInfo;
+        Destroy(pickup.gameObject);
 
         foodEatController.EatFood(food);
 
         RecalculateEmptySlot();
     }
 
-    public void PickObject(PickupComponent @object, PlayerUISlot targetSlot)
+    public void PickObject(PickupComponent pickup, PlayerUISlot targetSlot)
     {
-        if (!targetSlot.IsEmpty && @object != null)
+        if (!targetSlot.IsEmpty && pickup != null)
         {
             throw new Exception("Нельзя класть предметы в непустые слоты");
         }
 
         // Passing null clears an occupied slot and takes its item out of the hand.
-        if (!targetSlot.IsEmpty && @object == null)
+        if (!targetSlot.IsEmpty && pickup == null)
         {
             ClearPickupFromHand(targetSlot.pickedObject);
         }
 
-        targetSlot.SetSlotItem(@object);
+        targetSlot.SetSlotItem(pickup);
 
-        if (@object != null)
+        if (pickup != null)
         {
             // Stored items stay inactive under the camera until their slot becomes active.
-            @object.gameObject.SetActive(false);
-            @object.transform.SetParent(playerCamera.transform);
-            @object.transform.localPosition = Vector3.zero;
-            @object.InteractableInInventory(true);
+            pickup.gameObject.SetActive(false);
+            pickup.transform.SetParent(playerCamera.transform);
+            pickup.transform.localPosition = Vector3.zero;
+            pickup.InteractableInInventory(true);
 
             CheckNewObjectFoundInHand(targetSlot.GetComponent<PlayerUIActivableSlot>());
         }
@@ -89,7 +89,7 @@ public class Inventory : MonoBehaviour, CommonAbstractions.IStateChangeHandler<U
             .First(x => (x.leftOperand == sourceInfo && x.rightOperand == targetInfo) ||
                         (x.rightOperand == sourceInfo && x.leftOperand == targetInfo));
 
-        PickupComponent @object = Instantiate(recipe.result);
+        PickupComponent craftedPickup = Instantiate(recipe.result);
         ClearPickupFromHand(source);
 
         GameObject targetGameObject = targetNonEmptySlot.pickedObject.gameObject;
@@ -100,22 +100,22 @@ public class Inventory : MonoBehaviour, CommonAbstractions.IStateChangeHandler<U
         Destroy(source.gameObject);
         Destroy(targetGameObject);
 
-        PickObject(@object, targetNonEmptySlot);
+        PickObject(craftedPickup, targetNonEmptySlot);
         CheckNewObjectFoundInHand(targetNonEmptySlot.GetComponent<PlayerUIActivableSlot>());
     }
 
-    public void ThrowObject(PickupComponent @object, PlayerUISlot slotSource)
+    public void ThrowObject(PickupComponent pickup, PlayerUISlot slotSource)
     {
         slotSource.SetSlotItem(null);
 
-        ClearPickupFromHand(@object);
+        ClearPickupFromHand(pickup);
 
-        @object.transform.SetParent(null);
-        @object.transform.position = GetPositionToSpawn();
-        @object.gameObject.SetActive(true);
-        @object.InteractableInInventory(false);
+        pickup.transform.SetParent(null);
+        pickup.transform.position = GetPositionToSpawn();
+        pickup.gameObject.SetActive(true);
+        pickup.InteractableInInventory(false);
         
-        Rigidbody componentRigidbody = @object.GetComponent<Rigidbody>();
+        Rigidbody componentRigidbody = pickup.GetComponent<Rigidbody>();
         if (componentRigidbody != null)
         {
             // A single impulse along the camera's forward direction, with force 75 applied in the

@@ -58,17 +58,17 @@ public class ObjectDragController : MonoBehaviour
 
     private void AttachObject()
     {
-        var obj = pickupRadius.GetCurrentInteractableInViewOrNull();
-        var info = obj?.GetComponent<InteractableComponent>();
+        var interactableObject = pickupRadius.GetCurrentInteractableInViewOrNull();
+        var interactable = interactableObject?.GetComponent<InteractableComponent>();
         // Only draggable interactables in view can be picked up; null or other types are ignored.
-        if (info?.type != InteractableType.Draggable)
+        if (interactable?.type != InteractableType.Draggable)
         {
             return;
         }
         
-        (info as DraggableComponent).StartDragging();
+        (interactable as DraggableComponent).StartDragging();
             
-        draggingObject = obj;
+        draggingObject = interactableObject;
             
         objectRigidbody = draggingObject.GetComponent<Rigidbody>();
         // Kinematic so physics does not fight the per-frame position updates.

@@ -31,18 +31,18 @@ namespace Welveren.MeshDemolisher
         {
             // Tokens are split on single spaces and newlines, so order is the two counts, then
             // vertex floats, then tetra indices.
-            char[] deli = { ' ', '\n' };
-            var strs = inputMeshFile.text.Split(deli);
-            int numVector3 = int.Parse(strs[0]);
-            int numTetra = int.Parse(strs[1]);
+            char[] delimiters = { ' ', '\n' };
+            var tokens = inputMeshFile.text.Split(delimiters);
+            int numVertices = int.Parse(tokens[0]);
+            int numTetra = int.Parse(tokens[1]);
 
             // Index 2 is the first token after the two counts.
             int index = 2;
-            List<Vector3> vectors = new List<Vector3>(numVector3);
-            for (int i = 0; i < numVector3; ++i)
+            List<Vector3> vertices = new List<Vector3>(numVertices);
+            for (int i = 0; i < numVertices; ++i)
             {
                 // The data uses a dot for decimals whatever the machine's culture.
-                vectors.Add(new Vector3(float.Parse(strs[index], CultureInfo.InvariantCulture), float.Parse(strs[index + 1], CultureInfo.InvariantCulture), float.Parse(strs[index + 2], CultureInfo.InvariantCulture)));
+                vertices.Add(new Vector3(float.Parse(tokens[index], CultureInfo.InvariantCulture), float.Parse(tokens[index + 1], CultureInfo.InvariantCulture), float.Parse(tokens[index + 2], CultureInfo.InvariantCulture)));
                 index += 3;
             }
             // Each tetra record spans four tokens: the first is skipped and the next three become
@@ -50,14 +50,14 @@ namespace Welveren.MeshDemolisher
             List<int> tris = new List<int>();
             for (int i = 0; i < numTetra; ++i)
             {
-                tris.Add(int.Parse(strs[index + 1]));
-                tris.Add(int.Parse(strs[index + 2]));
-                tris.Add(int.Parse(strs[index + 3]));
+                tris.Add(int.Parse(tokens[index + 1]));
+                tris.Add(int.Parse(tokens[index + 2]));
+                tris.Add(int.Parse(tokens[index + 3]));
                 index += 4;
             }
 
             var mesh = new Mesh();
-            mesh.vertices = vectors.ToArray();
+            mesh.vertices = vertices.ToArray();
             mesh.triangles = tris.ToArray();
             outputMeshFilter.mesh = mesh;
         }

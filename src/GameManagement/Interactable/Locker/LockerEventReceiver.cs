@@ -4,13 +4,13 @@ using UnityEngine.Serialization;
 namespace GameManagement.Interactable.Locker
 {
     /// <summary>
-    /// The flag argument is ignored; every invocation opens the door.
+    /// The opened argument is ignored; every invocation opens the door.
     /// </summary>
     public class LockerEventReceiver : MonoBehaviour
     {
         [SerializeField] private EasyDoorSystem.EasyDoor door;
 
-        public void HandleLockerOpened(bool flag)
+        public void HandleLockerOpened(bool opened)
         {
             door.OpenDoor();
         }
