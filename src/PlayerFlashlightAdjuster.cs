@@ -13,10 +13,9 @@ public class PlayerFlashlightAdjuster : MonoBehaviour
 
     private void Update()
     {
-        var origin  = cameraTransform.position;
         // Any collider within 1.3 units ahead counts, on every layer, including triggers under the
         // default query setting.
-        var isCloseToObject = Physics.Raycast(new Ray(origin, cameraTransform.forward), rayCastLength);
+        var isCloseToObject = Physics.Raycast(new Ray(cameraTransform.position, cameraTransform.forward), rayCastLength);
 
         // The intensity eases toward the low or default level at speedOfIntensityChange per second
         // and stays between the two.

@@ -67,8 +67,7 @@ public class PlayerSitDownController : IStateMachineControllable<CrawlingState, 
         {
             // Checked every frame while rising, so a ceiling that appears mid-rise still stops the
             // player.
-            bool somethingPreventsFromStandingUp = SomethingPreventsFromStandingUp();
-            if (somethingPreventsFromStandingUp)
+            if (SomethingPreventsFromStandingUp())
             {
                 StateMachine.Fire(CrawlingTrigger.HeadHit);
             }

@@ -76,9 +76,8 @@ public class PlayerUIDragnDrop : MonoBehaviour, IPointerDownHandler, IDragHandle
             PlayerUISlot targetClickedSlot = TryGetSlot(eventData);
             if (targetClickedSlot != null && !targetClickedSlot.IsEmpty)
             {
-                var thrownObject = targetClickedSlot.pickedObject;
                 // A middle click throws the item away without asking for confirmation.
-                inventory.ThrowObject(thrownObject, targetClickedSlot);
+                inventory.ThrowObject(targetClickedSlot.pickedObject, targetClickedSlot);
                 targetClickedSlot.OnPointerExit(eventData);
             }
         }

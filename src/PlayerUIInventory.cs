@@ -51,8 +51,7 @@ public class PlayerUIInventory : IStateMachineControllable<UIMode, UIModeTrigger
         // This checks whether the button is held, not just pressed. While held, FireIfCan ignores
         // repeat opens because InventoryOpen is only permitted from Screen. Releasing the button
         // closes the inventory.
-        bool shouldToggleUiByTrigger = Input.GetButton("Open inventory");
-        if (shouldToggleUiByTrigger)
+        if (Input.GetButton("Open inventory"))
         {
             StateMachine.FireIfCan(UIModeTrigger.InventoryOpen);
         }

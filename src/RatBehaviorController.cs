@@ -97,8 +97,7 @@ public class RatBehaviorController : MonoBehaviour
 
     private void Update()
     {
-        float currentMagnitude = navAgent.velocity.magnitude;
-        animator.SetFloat(animatorSpeedParameter, currentMagnitude);
+        animator.SetFloat(animatorSpeedParameter, navAgent.velocity.magnitude);
         // Count down after player leaves while fleeing
         if (IsEscaping && !playerDetector.IsPlayerInside)
         {

@@ -68,8 +68,7 @@ namespace PlayerScripts.Cover
             }
             
             // Apply material to cylinder
-            Renderer renderer = pathCylinder.GetComponent<Renderer>();
-            renderer.material = pathMaterial;
+            pathCylinder.GetComponent<Renderer>().material = pathMaterial;
         }
 
         /// <summary>

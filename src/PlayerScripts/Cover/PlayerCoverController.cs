@@ -81,9 +81,7 @@ namespace PlayerScripts.Cover
                     // The wall is queried again, since the getter above only returned whether one
                     // exists.
                     var (wallPoint, wallNormal) = wallDetector.GetFrontalWall();
-                    var (success, animRef) = coverEntrance.EnterCover(wallNormal, wallPoint);
-                    IsInCover = success;
-                    coverAnimator = animRef;
+                    (IsInCover, coverAnimator) = coverEntrance.EnterCover(wallNormal, wallPoint);
                 }
             }
         }

@@ -24,8 +24,7 @@ namespace EnemyScripts.Visionary.Stun
                 if (actionExecutor == null || actionExecutor.GetState() != VisionaryActionExecutor.StunnedState)
                     return 0f;
                 
-                var context = GetStunnedActionContext();
-                return context?.RemainingStunTime ?? 0f;
+                return GetStunnedActionContext()?.RemainingStunTime ?? 0f;
             }
         }
 
