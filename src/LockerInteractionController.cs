@@ -29,7 +29,7 @@ public class LockerInteractionController : MonoBehaviour
     /// Orientation of the close-up locker copy relative to the player, combined with the player
     /// rotation on spawn.
     /// </summary>
-    private readonly Quaternion rotation    = new(1.4901158e-08f, -0.70710677f, -4.4703473e-08f, 0.7071068f);
+    private readonly Quaternion rotationShift = new(1.4901158e-08f, -0.70710677f, -4.4703473e-08f, 0.7071068f);
     private readonly Vector3    positionShift = new(0.04f, -0.04f, 0f);
 
     public AudioClip simpleRotateSound;
@@ -152,16 +152,16 @@ public class LockerInteractionController : MonoBehaviour
                         
                         // Stand index maps to a digit counting the other way, for example stand 3
                         // reads as digit 7 and stand 0 as 0.
-                        stand = (10 - stand) % 10;
+                        var digit = (10 - stand) % 10;
                         var digitPlace = int.Parse(prevLookedAtObject.name.Replace("RotatingElem", string.Empty));
                         var placeValue = (int)Math.Pow(10, digitPlace); 
                         // Replaces one decimal digit: with digitPlace = 1, currentValue 452 and digit 7,
                         // 50 is removed and 70 added, giving 472.
                         currentValue -= currentValue / placeValue % 10 * placeValue;
-                        currentValue += stand * placeValue;
+                        currentValue += digit * placeValue;
                         // Plays the confirmation sound when this dial's digit matches the same
                         // place in the lock code.
-                        if (currentLocker.lockValue / placeValue % 10 == stand)
+                        if (currentLocker.lockValue / placeValue % 10 == digit)
                         {
                             audioSource.PlayOneShot(goodRotateSound);   
                         }
@@ -186,11 +186,11 @@ public class LockerInteractionController : MonoBehaviour
 
     private InteractableLocker GetLockerInView()
     {
-        var obj = sphereColliderChecker.GetCurrentInteractableInViewOrNull();
-        if (obj == null)
+        var interactable = sphereColliderChecker.GetCurrentInteractableInViewOrNull();
+        if (interactable == null)
             return null;
 
-        return obj.GetComponent<InteractableLocker>();
+        return interactable.GetComponent<InteractableLocker>();
     }
 
     /// <summary>
@@ -229,7 +229,7 @@ public class LockerInteractionController : MonoBehaviour
         instantiatedObj = Instantiate(
             lockerPrefabCopy,
             transform.position + transform.rotation * positionShift,
-            transform.rotation * rotation,
+            transform.rotation * rotationShift,
             transform
         );
         // Local position is set again after parenting so the copy sits at exactly positionShift

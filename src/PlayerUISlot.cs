@@ -65,7 +65,7 @@ public class PlayerUISlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         gifPlayer.ApplyRandomFrame();
 
         CreateForegroundImage();
-        CreateCollision();
+        CreateCollider();
     }
 
     public void ListenToEvent(UnityEvent<PickupComponent> @event)
@@ -124,12 +124,12 @@ public class PlayerUISlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
     private void CreateForegroundImage()
     {
-        GameObject obj = new GameObject("ForegroundImage");
+        GameObject foregroundImageObject = new GameObject("ForegroundImage");
         // Local values are kept, so a scaled canvas leaves the icon at scale one inside the slot.
-        obj.transform.SetParent(transform, false);
-        foregroundImage = obj.AddComponent<Image>();
+        foregroundImageObject.transform.SetParent(transform, false);
+        foregroundImage = foregroundImageObject.AddComponent<Image>();
 
-        RectTransform rectTransform = obj.GetComponent<RectTransform>();
+        RectTransform rectTransform = foregroundImageObject.GetComponent<RectTransform>();
         RectTransform parentRectTransform = GetComponent<RectTransform>();
 
         // The icon is 80% of the slot, e.g. 100x100 becomes 80x80.
@@ -141,7 +141,7 @@ public class PlayerUISlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         foregroundImage.raycastTarget = false;
     }
 
-    private void CreateCollision()
+    private void CreateCollider()
     {
         BoxCollider2D collider = gameObject.AddComponent<BoxCollider2D>();
         collider.offset = Vector2.zero;

@@ -110,8 +110,8 @@ namespace EnemyScripts.Visionary.Actions.Handlers
             else
             {
                 float velocity = context.Executor.navMeshAgent.velocity.magnitude;
-                float animatorValue = velocity / MovementSpeed;
-                context.Executor.UpdateAnimatorSpeed(animatorValue, VisionaryState.Walk);
+                float normalizedSpeed = velocity / MovementSpeed;
+                context.Executor.UpdateAnimatorSpeed(normalizedSpeed, VisionaryState.Walk);
             }
         }
 
