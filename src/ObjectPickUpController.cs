@@ -34,7 +34,7 @@ public class ObjectPickUpController : MonoBehaviour
             if (isInventoryHaveEmptySlot != newIsHaveEmptySlot)
             {
                 isInventoryHaveEmptySlot = newIsHaveEmptySlot;
-                onPickupInViewFound.Invoke(pickupInRadius?.pickupInfo?.PickupName, isInventoryHaveEmptySlot);
+                onPickupInViewFound.Invoke(pickupInRadius.pickupInfo?.PickupName, isInventoryHaveEmptySlot);
             }
         }
 

@@ -73,9 +73,8 @@ public class SphereColliderChecker : MonoBehaviour, IStateChangeHandler<UIMode, 
 
     public void HandleStateChange(StateMachine<UIMode, UIModeTrigger>.Transition transition)
     {
-        var newState = transition.Destination;
         // Checking pauses while the inventory UI is open.
-        CanCheckForClosestObject = newState != UIMode.Inventory;
+        CanCheckForClosestObject = transition.Destination != UIMode.Inventory;
     }
     
     // finds the nearest game object that is both in the game area and in player view right now

@@ -29,7 +29,6 @@ public class VisionaryAlertSoundController : MonoBehaviour, IStateChangeHandler<
         }
         else
         {
-            // Register using the standard event if available on VisionaryActionExecutor
             actionExecutor.OnStateChanged.AddListener(HandleStateChange);
         }
 

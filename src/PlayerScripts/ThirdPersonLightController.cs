@@ -1,4 +1,6 @@
 using UnityEngine;
+using PlayerScripts.Cover;
+using PlayerScripts.Takedown;
 
 namespace PlayerScripts
 {
@@ -6,11 +8,11 @@ namespace PlayerScripts
     public class ThirdPersonLightController : MonoBehaviour
     {
         [Header("References")]
-        [SerializeField] private PlayerScripts.Takedown.TakedownController takedownController;
+        [SerializeField] private TakedownController takedownController;
         [SerializeField]
-        public PlayerScripts.Cover.ThirdPersonCameraController thirdPersonCameraController;
+        public ThirdPersonCameraController thirdPersonCameraController;
 
-        private PlayerScripts.Cover.PlayerCoverController coverController;
+        private PlayerCoverController coverController;
 
         [Header("Свет")]
         [SerializeField]
@@ -28,7 +30,7 @@ namespace PlayerScripts
 
         private void Awake()
         {
-            coverController = GetComponent<PlayerScripts.Cover.PlayerCoverController>();
+            coverController = GetComponent<PlayerCoverController>();
             if (pointLight != null)
             {
                 // Base intensity is captured once here, so later intensity changes made by other

@@ -120,8 +120,7 @@ namespace PlayerScripts.Effects.UI
             }
 
             // Spacing only goes between bars. With three bars the height is 3×30 + 2×5 = 100.
-            float totalHeight = (barCount * barHeight) + ((barCount - 1) * barSpacing);
-            _layoutElement.preferredHeight = totalHeight;
+            _layoutElement.preferredHeight = (barCount * barHeight) + ((barCount - 1) * barSpacing);
         }
     }
 }
