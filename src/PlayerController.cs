@@ -85,9 +85,9 @@ public class PlayerController : MonoBehaviour, IStateChangeHandler<CrawlingState
         Vector3 move;
         if (!uiInventory.IsInInventory)
         {
-            float deltaX = Input.GetAxis("Horizontal");
-            float deltaY = Input.GetAxis("Vertical");
-            move = transform.right * deltaX + transform.forward * deltaY;
+            float horizontalInput = Input.GetAxis("Horizontal");
+            float verticalInput = Input.GetAxis("Vertical");
+            move = transform.right * horizontalInput + transform.forward * verticalInput;
         }
         else
         {
