@@ -89,7 +89,7 @@ public class FoundByEnemyController : MonoBehaviour
                 if (Vector3.Distance(transform.position, enemy.transform.position) <= triggerDistance)
                 {
                     VisionaryActionExecutor executor = enemy.GetComponent<VisionaryActionExecutor>();
-                    if (executor != null && executor.GetState() == "ChaseActionContext")
+                    if (executor != null && executor.GetState() == VisionaryActionExecutor.ChaseState)
                     {
                         isPlayerCaught = true;
                         onPlayerCaughtByEnemy.Invoke(enemy);

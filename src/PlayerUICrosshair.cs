@@ -12,9 +12,7 @@ public class PlayerUICrosshair : MonoBehaviour
 
     public void Update()
     {
-        // Вычисляем shouldShowCrosshair только в методе Update
-        bool shouldShowCrosshair = itemUseController.IsDestroyableInView || itemUseController.IsStunnableVisionaryInView;
-        crosshair.enabled = shouldShowCrosshair;
+        crosshair.enabled = itemUseController.IsDestroyableInView || itemUseController.IsStunnableVisionaryInView;
 
         // Обновляем текст, если есть stunText; without a crosshair no stunnable target is in view,
         // so the text is cleared.

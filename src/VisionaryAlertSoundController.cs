@@ -50,7 +50,7 @@ public class VisionaryAlertSoundController : MonoBehaviour, IStateChangeHandler<
     public void HandleStateChange(StateMachine<string, string>.Transition transition)
     {
         // Excluding self-transitions stops re-entering the alert from playing the sound twice.
-        if (transition.Destination == "VisionaryAlertActionContext" && transition.Source != "VisionaryAlertActionContext")
+        if (transition.Destination == VisionaryActionExecutor.AlertState && transition.Source != VisionaryActionExecutor.AlertState)
         {
             if (!hasPlayedSound && alertSound != null && audioSource != null)
             {

@@ -57,7 +57,7 @@ public class VisionaryEyeLightController : MonoBehaviour, IStateChangeHandler<st
         if (eyeLight == null) return;
 
         // The chase and alert states both brighten to the target; any other state fades to 0.
-        if (transition.Destination == "ChaseActionContext")
+        if (transition.Destination == VisionaryActionExecutor.ChaseState)
         {
             if (activeAnimationCoroutine != null) StopCoroutine(activeAnimationCoroutine);
 
@@ -65,7 +65,7 @@ public class VisionaryEyeLightController : MonoBehaviour, IStateChangeHandler<st
             // with no jump.
             activeAnimationCoroutine = StartCoroutine(AnimateLightIntensity(eyeLight.intensity, targetLightIntensity, alertAnimationTime));
         }
-        else if (transition.Destination == "VisionaryAlertActionContext")
+        else if (transition.Destination == VisionaryActionExecutor.AlertState)
         {
             if (activeAnimationCoroutine != null) StopCoroutine(activeAnimationCoroutine);
 

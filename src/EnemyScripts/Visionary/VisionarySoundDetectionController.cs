@@ -67,13 +67,13 @@ namespace EnemyScripts.Visionary
 
             // A newer sound replaces the current investigation: popping is expected to return to
             // patrol, which the next check then picks up.
-            if (actionExecutor.GetState() == "SoundDetectedActionContext")
+            if (actionExecutor.GetState() == VisionaryActionExecutor.SoundDetectedState)
             {
                 actionExecutor.Pop();
             }
 
             // Only patrol can be interrupted; in any other state the sound is dropped.
-            if (actionExecutor.GetState() == "PatrolActionContext")
+            if (actionExecutor.GetState() == VisionaryActionExecutor.PatrolState)
             {
                 var soundContext = new SoundDetectedActionContext
                 {
